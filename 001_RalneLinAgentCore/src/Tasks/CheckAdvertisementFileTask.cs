@@ -1,0 +1,112 @@
+using Polly;
+using RalneLin.Agent.Core.Infrastructure;
+using RalneLin.Agent.Core.Repository;
+using RalneLin.Agent.Core.Services;
+using RalneLin.Agent.Core.ViewModels;
+using RalneLin.Models.Ads;
+using RalneLin.Models.Common;
+using RalneLin.Models.Displays;
+using RalneLin.Models.Placeholders;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
+using static System.FormattableString;
+
+namespace RalneLin.Agent.Core.Tasks
+{
+    public class CheckAdvertisementFileTask : TaskBase
+    {
+        private readonly PrintLogsRepository printRepository;
+        private readonly LogSenderService logSenderService;
+        private readonly ApplicationDirectories appDirectories;
+        private readonly IServiceProvider services;
+        private readonly IRalneLinApiOld _api;
+        private readonly ApplicationSettings _settings;
+        private readonly IAdFileManager _adFileManager;
+
+        public CheckAdvertisementFileTask(ILogger<CheckAdvertisementFileTask> logger,
+            IRalneLinApiOld api,
+            ApplicationSettings _settings,
+            PrintLogsRepository printRepository,
+            LogSenderService logSenderService,
+            ApplicationDirectories appDirectories,
+            IServiceProvider services,
+            IAdFileManager adFileManager)
+            : base(logger, "PingTask")
+        {
+            _api = api;
+            this._settings = _settings;
+            this.printRepository = printRepository;
+            this.logSenderService = logSenderService;
+            this.appDirectories = appDirectories;
+            this.services = services;
+            this._adFileManager = adFileManager;
+        }
+
+        private string GetFileNameBy(string fileUrl)
+        {
+           return string.IsNullOrWhiteSpace(fileUrl) ? string.Empty :
+                fileUrl.Split('/').LastOrDefault();
+        }
+
+        protected override async Task ExecuteAsync()
+        {
+            // Without a token the API cannot be queried, so the task does nothing and no files are
+            // deleted.
+            if (string.IsNullOrWhiteSpace(_settings.TokenApp))
+            {
+                return;
+            }
+            Logger.LogInformation("Find advertisements by tokenApp");
+
+            try
+            {
+                // Makes up to four attempts (one call plus three retries, five seconds apart); if
+                // all fail, the catch skips the deletion.
+                var advertisements = await Policy.Handle<Exception>()
+                    .WaitAndRetryAsync(3, _ => TimeSpan.FromSeconds(5))
+                    .ExecuteAsync(async () =>
+                    {
+                        return await _api.FindAdvertisementsByDisplay(_settings.TokenApp);
+                    });
+                var fileNamesOffilesFromFullScreenAd = new List<string>();
+                var fileNamesOffileFromInlineAd = new List<string>();
+                // With no ads or no creatives, both lists stay empty and are still passed to
+                // DeleteFilesIfNeeds.
+                if (advertisements.Count > 0)
+                {
+                    var hasAnyCreative = advertisements.Any(a => a.Creatives.Count > 0);
+                    if (hasAnyCreative)
+                    {
+                        foreach (var ad in advertisements)
+                        {
+                            // File creatives go into the full-screen list and Image creatives into
+                            // the inline list; other types are ignored.
+                            var creatives = ad.Creatives.Where(c => c.Type == FileType.File);
+                            var file1List = creatives.Select(c => GetFileNameBy(c.Url)).ToList();
+                            if (file1List.Count > 0)
+                            {
+                                fileNamesOffilesFromFullScreenAd.AddRange(file1List);
+                            }
+                            var creatives2 = ad.Creatives.Where(c => c.Type == FileType.Image);
+                            var file2List = creatives2.Select(c => GetFileNameBy(c.Url)).ToList();
+                            if (file2List.Count > 0)
+                            {
+                                fileNamesOffileFromInlineAd.AddRange(file2List);
+                            }
+                        }
+                    }
+                }
+                _adFileManager.DeleteFilesIfNeeds(fileNamesOffilesFromFullScreenAd, fileNamesOffileFromInlineAd);
+            }
+            catch (Exception e)
+            {
+                Logger.LogError(e, "Error to run CheckAdvertisementFileTask with errorMessage=" + e.Message);
+            }
+        }
+    }
+}

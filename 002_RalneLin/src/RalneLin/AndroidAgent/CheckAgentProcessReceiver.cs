@@ -1,0 +1,50 @@
+using Android.App;
+using Android.Content;
+using RalneLin.Agent.Core.Infrastructure;
+using Java.Lang;
+using Microsoft.Extensions.Logging;
+using System;
+
+namespace RalneLin.AndroidAgent
+{
+    /// <summary>
+    /// Alarm target scheduled by MainActivity; if no running process carries the package name, it
+    /// exits the current process and relaunches the agent.
+    /// </summary>
+    public class CheckAgentProcessReceiver: BroadcastReceiver
+    {
+        string packageName = "com.ralnelin.agent2";
+        private void LaunchAgentApp()
+        {
+            var context = Application.Context;
+            var intent = context.PackageManager.GetLaunchIntentForPackage(packageName);
+            context.StartActivity(intent);
+        }
+
+        public override void OnReceive(Context context, Intent intent)
+        {
+            var manager = (ActivityManager)Application.Context.GetSystemService(Context.ActivityService);
+
+            foreach (var processInfo in manager.RunningAppProcesses)
+            {
+                // Matches the full process name only, so a separate process named with a suffix
+                // after the package name does not count as running.
+                if (processInfo.ProcessName.Equals(packageName))
+                {
+                    return;
+                }
+            }
+
+            try
+            {
+                // The catch only swallows exceptions that surface here; LaunchAgentApp below runs
+                // only if the exit call returns or throws.
+                Java.Lang.JavaSystem.Exit(2);
+            }
+            catch (System.Exception)
+            {
+            }
+            LaunchAgentApp();
+        }
+    }
+}

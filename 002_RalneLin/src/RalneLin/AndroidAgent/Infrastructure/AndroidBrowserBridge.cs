@@ -1,0 +1,57 @@
+using Android.Runtime;
+using Android.Webkit;
+using RalneLin.Agent.Core;
+using RalneLin.Agent.Core.Infrastructure;
+using Java.Interop;
+
+namespace RalneLin.AndroidAgent.Infrastructure
+{
+    /// <summary>
+    /// Keeps all members through linking, since they are only reached from JavaScript by name.
+    /// </summary>
+    [Android.Runtime.Preserve(AllMembers = true)]
+    public class AndroidBrowserBridge : Java.Lang.Object, IBrowserBridge
+    {
+        DefaultBrowserBridge baseBridge;
+
+        public AndroidBrowserBridge(IServiceManager manager, ApplicationSettings settings)
+        {
+            baseBridge = new DefaultBrowserBridge(manager, settings);
+        }
+
+        [Export]
+        [Android.Webkit.JavascriptInterface]
+        public void SetToken(string displayJson, string authorizationToken)
+        {
+            baseBridge.SetToken(displayJson, authorizationToken);
+        }
+
+        [Export]
+        [Android.Webkit.JavascriptInterface]
+        public void StartRalneLinService()
+        {
+            baseBridge.StartRalneLinService();
+        }
+
+        [Export]
+        [JavascriptInterface]
+        public bool IsBackgroundServiceStarted()
+        {
+            return baseBridge.IsBackgroundServiceStarted();
+        }
+
+        [Export]
+        [JavascriptInterface]
+        public void StopRalneLinService()
+        {
+            baseBridge.StopRalneLinService();
+        }
+
+        [Export]
+        [JavascriptInterface]
+        public string GetDisplayJson()
+        {
+            return baseBridge.GetDisplayJson();
+        }
+    }
+}
