@@ -4,10 +4,11 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System;
 using System.Threading.Tasks;
+using RalneLin.Agent.Core;
 
 namespace RalneLin.Agent.Core.Infrastructure
 {
-    public class AgentManagmentService
+    public class AgentManagmentService : IBrowserBridge
     {
         private readonly IServiceManager manager;
         private readonly ApplicationSettings settings;

@@ -99,7 +99,7 @@ namespace RalneLin.Agent.Core.Infrastructure
 
         private Try<ArgumentException, FileInfo> GetItemFile(IDownloadItem item)
         {
-            // Example: an Image item under AdType named "a.jpg" maps to PublicFiles/image/a.jpg.
+            // Example: an Image item under Advertisements named "a.jpg" maps to PublicFiles/image/a.jpg.
             return GetItemFullDirectory(item)
                     .Map(path => $"{path}{Path.DirectorySeparatorChar}{item.FileName}")
                     .Map(path => new FileInfo(path));
@@ -112,7 +112,7 @@ namespace RalneLin.Agent.Core.Infrastructure
         {
             switch (item.Path)
             {
-                case FilePath.AdType:
+                case FilePath.Advertisements:
                     return GetAdTypeDirectoryName(item)
                            .Map(adPath => Path.Combine(appDir.PublicFiles, adPath));
                 case FilePath.Placeholders:

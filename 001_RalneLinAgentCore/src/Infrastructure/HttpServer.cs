@@ -1,4 +1,3 @@
-using RalneLin.Agent.Core.Properties;
 using RalneLin.Agent.Core.Web;
 using FSA;
 using Microsoft.Extensions.Logging;

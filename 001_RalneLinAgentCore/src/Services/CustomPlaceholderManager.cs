@@ -18,7 +18,7 @@ namespace RalneLin.Agent.Core.Services
     /// Keeps one placeholder file per ad duration in seconds. Each file's path is built from both
     /// the file and the duration.
     /// </summary>
-    [Inject(lifeTime: ServiceLifetime.Scoped)]
+    [Inject(lifetime: ServiceLifetime.Scoped)]
     class CustomPlaceholderManager
     {
         private readonly IMessageDispatcher dispatcher;
@@ -90,7 +90,7 @@ namespace RalneLin.Agent.Core.Services
 
         private IDownloadItem CreateDownloadItem(short duration, FileBaseGeneric file)
         {
-            return downloader.CreateDownloadItem(file.Uri, file.Type.Value, FilePath.AssetsForPlaceholders, duration);
+            return downloader.CreateDownloadItem(file.Uri, file.Type.Value, FilePath.Placeholders, duration);
         }
 
         private async Task SetPlaceholderAsActiveInternal(short duration, IDownloadItem downloadItem)

@@ -84,15 +84,15 @@ namespace RalneLin.Agent.Core.Tasks
                     {
                         foreach (var ad in advertisements)
                         {
-                            // File creatives go into the full-screen list and Image creatives into
-                            // the inline list; other types are ignored.
-                            var creatives = ad.Creatives.Where(c => c.Type == FileType.File);
+                            // Image creatives go into the first list and Video creatives into the
+                            // second, as DeleteFilesIfNeeds takes them; other types are ignored.
+                            var creatives = ad.Creatives.Where(c => c.Type == FileType.Image);
                             var file1List = creatives.Select(c => GetFileNameBy(c.Url)).ToList();
                             if (file1List.Count > 0)
                             {
                                 fileNamesOffilesFromFullScreenAd.AddRange(file1List);
                             }
-                            var creatives2 = ad.Creatives.Where(c => c.Type == FileType.Image);
+                            var creatives2 = ad.Creatives.Where(c => c.Type == FileType.Video);
                             var file2List = creatives2.Select(c => GetFileNameBy(c.Url)).ToList();
                             if (file2List.Count > 0)
                             {

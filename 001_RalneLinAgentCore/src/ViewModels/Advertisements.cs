@@ -18,7 +18,9 @@ namespace RalneLin.Agent.Core.ViewModels
     {
         Blank,
         Html,
-        File
+        File,
+        Advertisement,
+        Placeholder
     }
 
     /// <summary>

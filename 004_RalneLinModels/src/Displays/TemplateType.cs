@@ -20,6 +20,12 @@ namespace RalneLin.Models.Displays
         /// <summary>
         /// Corresponds to mp4 videos
         /// </summary>
-        BTV
+        BTV,
+
+        Normal,
+
+        Horizontal,
+
+        Configured
     }
 }

@@ -84,7 +84,7 @@ namespace RalneLin.Agent.Core.Web.FileSystems
     }
 
 
-    public class FSAFileSystem : IFileSystem
+    public class FSAFileSystem : Microsoft.Owin.FileSystems.IFileSystem
     {
         private readonly IDirectory root;
 

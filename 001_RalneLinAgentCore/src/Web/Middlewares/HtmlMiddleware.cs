@@ -45,7 +45,7 @@ namespace RalneLin.Agent.Core.Web.Middlewares
 		protected override async Task<bool> RunDuration(IOwinContext context, short duration)
 		{
 			var advertisementService = context.GetRequestServices().GetService<AdvertisementService>();
-			var item = await advertisementService.GetNextItemV2(duration, TemplateType.Horizontal);
+			var item = await advertisementService.GetNextItemV2(duration, TemplateType.Horizontal, "2.0");
 
 			var handling = false;
 

@@ -1,5 +1,4 @@
 using Android.Runtime;
-using RalneLin.Agent.Core.Extensions;
 using RalneLin.Agent.Core.Infrastructure;
 using RalneLin.Agent.Core.Services;
 using RalneLin.Agent.Core.ViewModels;

@@ -12,11 +12,11 @@ namespace RalneLin.AndroidAgent.Infrastructure
     [Android.Runtime.Preserve(AllMembers = true)]
     public class AndroidBrowserBridge : Java.Lang.Object, IBrowserBridge
     {
-        DefaultBrowserBridge baseBridge;
+        AgentManagmentService baseBridge;
 
         public AndroidBrowserBridge(IServiceManager manager, ApplicationSettings settings)
         {
-            baseBridge = new DefaultBrowserBridge(manager, settings);
+            baseBridge = new AgentManagmentService(manager, settings);
         }
 
         [Export]
