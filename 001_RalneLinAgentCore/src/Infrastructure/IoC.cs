@@ -36,7 +36,7 @@ namespace RalneLin.Agent.Core.Infrastructure
             string processName)
             where TDeviceInfoProvider : class, IDeviceInfoProvider
         {
-            var services = new ServiceCollection();
+            IServiceCollection services = new ServiceCollection();
 
             // Every class marked with [Inject], with the lifetime that it asks for.
             foreach (var type in typeof(IoC).Assembly.GetTypes())
@@ -130,7 +130,7 @@ namespace RalneLin.Agent.Core.Infrastructure
             var settings = provider.GetRequiredService<ApplicationSettings>();
             return RestService.For<T>(provider.GetRequiredService<HttpClient>(), new RefitSettings(new NewtonsoftJsonContentSerializer())
             {
-                AuthorizationHeaderValueGetter = (_, _) => Task.FromResult(settings.TokenApp)
+                AuthorizationHeaderValueGetter = (_, _) => new ValueTask<string>(settings.TokenApp)
             });
         }
 

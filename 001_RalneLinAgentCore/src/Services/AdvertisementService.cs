@@ -247,8 +247,7 @@ namespace RalneLin.Agent.Core.Services
                     .Map(print =>
                     {
                         logger.LogInformation($"Print Date {print.PrintDate}");
-                        // PrintDate is compared with UtcNow but set from DateTime.Now below, so
-                        // how long counts as "after time" depends on the device's UTC offset.
+                        // PrintDate is set from UtcNow below, as it is compared here.
                         var isAftertime = print.PrintDate.HasValue && print.PrintDate.Value.AddHours(3) < DateTime.UtcNow;
                         logger.LogInformation($"Print {(isAftertime ? "is" : "not is")} Aftertime");
 
@@ -281,7 +280,7 @@ namespace RalneLin.Agent.Core.Services
                         }
 
                         // Even a removed print is still returned once after being stamped here.
-                        print.PrintDate = DateTime.Now;
+                        print.PrintDate = DateTime.UtcNow;
                         print.AttemptPrint++;
                         logger.LogInformation($"Setting new Date Print {print.PrintDate}");
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Android.App;
 using Android.Content;
-using Android.Media;
 using Android.OS;
 using Android.Widget;
 using RalneLin.AndroidAgent.Infrastructure;

@@ -13,7 +13,6 @@ using RalneLin.Agent.Core.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
 using Android.Graphics.Drawables;
 using RalneLin.AndroidAgent.Services;
-using Android.Graphics;
 
 namespace RalneLin.AndroidAgent.Fragments;
 

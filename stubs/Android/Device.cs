@@ -1,0 +1,222 @@
+// Stands in for Android's device side: the app's main thread, the start of the app's process and
+// the user's input, the entry points that a launcher (stubs/AndroidHost) or a test calls.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.App;
+using Android.Content;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.Host
+{
+    /// <summary>
+    /// The device. The app's code runs on its main thread, as on Android: lifecycle calls, input,
+    /// broadcasts, alarms and whatever the app posts there (RunOnUiThread, awaits on that thread).
+    /// </summary>
+    public static class Device
+    {
+        static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        static readonly Thread mainThread = new Thread(Loop) { IsBackground = true, Name = "main" };
+
+        static Device()
+        {
+            mainThread.Start();
+        }
+
+        /// <summary>
+        /// Ends the app's process (JavaSystem.Exit, `pm clear`, a crash); Environment.Exit unless
+        /// the caller, such as a test, puts something else here.
+        /// </summary>
+        public static Action<int> Exit { get; set; } = Environment.Exit;
+
+        internal static bool OnMainThread => Thread.CurrentThread == mainThread;
+
+        /// <summary>
+        /// Queues the action on the main thread; an exception it throws is unhandled, as a fault
+        /// of the app is: AndroidEnvironment.UnhandledExceptionRaiser, then the process ends.
+        /// </summary>
+        public static void Post(Action action)
+        {
+            queue.Add(action);
+        }
+
+        /// <summary>
+        /// Runs the action on the main thread, then waits until the main thread has also run what
+        /// the action queued there (a committed fragment, a started activity).
+        /// </summary>
+        public static void Run(Action action)
+        {
+            if (OnMainThread)
+            {
+                action();
+                return;
+            }
+            Wait(action);
+            while (queue.Count > 0)
+            {
+                Wait(() => { });
+            }
+        }
+
+        /// <summary>
+        /// Starts the app as Android does: its class marked [Application] is created on the main
+        /// thread through the (IntPtr, JniHandleOwnership) constructor, OnCreate runs, then the
+        /// activity marked MainLauncher is started.
+        /// </summary>
+        public static Application Launch(Assembly app)
+        {
+            Application application = null;
+            Run(() =>
+            {
+                var type = app.GetTypes().Single(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
+                application = (Application)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                    null, new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }, null);
+                application.OnCreate();
+                application.StartActivity(application.PackageManager.GetLaunchIntentForPackage(application.PackageName));
+            });
+            return application;
+        }
+
+        /// <summary>
+        /// The views that have an id on the screen of the top activity, by id name (Resource.Id),
+        /// in layout order.
+        /// </summary>
+        public static IList<KeyValuePair<string, View>> Views()
+        {
+            var views = new List<KeyValuePair<string, View>>();
+            void Add(View view)
+            {
+                if (view.Id != View.NoId)
+                {
+                    views.Add(new KeyValuePair<string, View>(Package.ResourceName("Id", view.Id), view));
+                }
+                foreach (var child in (view as ViewGroup)?.Children ?? new List<View>())
+                {
+                    Add(child);
+                }
+            }
+            Run(() =>
+            {
+                var content = ActivityThread.Top?.Content;
+                if (content != null)
+                {
+                    Add(content);
+                }
+            });
+            return views;
+        }
+
+        /// <summary>
+        /// The encoded image (PNG or JPEG) that the ImageView shows; null when it shows none.
+        /// </summary>
+        public static byte[] Image(ImageView view)
+        {
+            return view.Drawable?.Bytes;
+        }
+
+        /// <summary>
+        /// Taps the view with this id name on the top activity's screen, as a touch does: only a
+        /// shown and enabled view takes it (a toggle button flips). False when none took it.
+        /// </summary>
+        public static bool Tap(string id)
+        {
+            var view = Views().FirstOrDefault(v => v.Key == id).Value;
+            var taken = false;
+            Run(() =>
+            {
+                taken = view != null && view.Enabled && view.Shown;
+                if (taken)
+                {
+                    view.PerformClick();
+                }
+            });
+            return taken;
+        }
+
+        /// <summary>
+        /// Presses a button of the dialog shown last: true the positive one, false the negative,
+        /// null the neutral. False when no dialog is shown or it has no such button.
+        /// </summary>
+        public static bool AnswerDialog(bool? answer)
+        {
+            var answered = false;
+            Run(() => answered = AlertDialog.Showing.LastOrDefault()?.Answer(answer) ?? false);
+            return answered;
+        }
+
+        /// <summary>
+        /// Sends a broadcast as the system does (BOOT_COMPLETED, MY_PACKAGE_REPLACED): to the
+        /// receivers whose [BroadcastReceiver]/[IntentFilter] take it.
+        /// </summary>
+        public static void SendBroadcast(Intent intent)
+        {
+            Run(() => ActivityThread.SendBroadcast(intent));
+        }
+
+        static void Loop()
+        {
+            SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
+            foreach (var action in queue.GetConsumingEnumerable())
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    var handled = false;
+                    try
+                    {
+                        handled = AndroidEnvironment.Raise(ex);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    if (!handled)
+                    {
+                        Console.Error.WriteLine($"FATAL EXCEPTION: main{Environment.NewLine}{ex}");
+                        Exit(1);
+                    }
+                }
+            }
+        }
+
+        static void Wait(Action action)
+        {
+            using var done = new ManualResetEventSlim();
+            queue.Add(() =>
+            {
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    done.Set();
+                }
+            });
+            done.Wait();
+        }
+
+        /// <summary>
+        /// Brings awaits that started on the main thread back to it, as Android's does.
+        /// </summary>
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                queue.Add(() => d(state));
+            }
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                Run(() => d(state));
+            }
+        }
+    }
+}

@@ -1,0 +1,112 @@
+// Stands in for Android's Android.OS, Android.Util and Android.Runtime: the bundle, the device's
+// build (Android 10), the process, logcat (standard error) and Xamarin's runtime attributes and
+// unhandled-exception event.
+using System;
+using System.Collections.Generic;
+
+namespace Android.OS
+{
+    public class Bundle : Java.Lang.Object
+    {
+        readonly Dictionary<string, string> strings = new Dictionary<string, string>();
+
+        public string GetString(string key)
+        {
+            return strings.TryGetValue(key, out var value) ? value : null;
+        }
+
+        public void PutString(string key, string value)
+        {
+            strings[key] = value;
+        }
+    }
+
+    public enum BuildVersionCodes
+    {
+        Kitkat = 19,
+        O = 26,
+        Q = 29
+    }
+
+    public static class Build
+    {
+        /// <summary>
+        /// The stand-in device runs a release build of Android 10.
+        /// </summary>
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;
+
+            public static string Codename => "REL";
+        }
+    }
+
+    public static class Process
+    {
+        public static int MyPid()
+        {
+            return Environment.ProcessId;
+        }
+    }
+}
+
+namespace Android.Util
+{
+    /// <summary>
+    /// Logcat: lines go to standard error, leaving standard output to what the screen shows.
+    /// </summary>
+    public static class Log
+    {
+        public static void Debug(string tag, string msg)
+        {
+            Console.Error.WriteLine($"D/{tag}: {msg}");
+        }
+    }
+}
+
+namespace Android.Runtime
+{
+    public enum JniHandleOwnership
+    {
+        DoNotTransfer = 0
+    }
+
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
+    public sealed class GeneratedEnumAttribute : Attribute
+    {
+    }
+
+    public class RaiseThrowableEventArgs : EventArgs
+    {
+        public RaiseThrowableEventArgs(Exception e)
+        {
+            Exception = e;
+        }
+
+        public Exception Exception { get; }
+
+        public bool Handled { get; set; }
+    }
+
+    public static class AndroidEnvironment
+    {
+        /// <summary>
+        /// Raised for an exception left unhandled on the main thread; unless a handler marks it
+        /// handled, the process then ends.
+        /// </summary>
+        public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
+
+        internal static bool Raise(Exception e)
+        {
+            var args = new RaiseThrowableEventArgs(e);
+            UnhandledExceptionRaiser?.Invoke(null, args);
+            return args.Handled;
+        }
+    }
+}
