@@ -536,10 +536,8 @@ namespace Android.App
 
     public enum StartCommandResult
     {
-        StickyCompatibility = 0,
         Sticky = 1,
-        NotSticky = 2,
-        RedeliverIntent = 3
+        NotSticky = 2
     }
 
     [Flags]

@@ -54,8 +54,15 @@ namespace Android.Content
             };
         }
 
+        /// <summary>
+        /// Outside an activity, as on Android, the intent must ask for a new task.
+        /// </summary>
         public void StartActivity(Intent intent)
         {
+            if (!(this is Activity) && (intent.Flags & ActivityFlags.NewTask) == 0)
+            {
+                throw new InvalidOperationException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag.");
+            }
             ActivityThread.StartActivity(intent);
         }
 

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using Newtonsoft.Json.Linq;
+using RalneLin.Agent.Core.Infrastructure;
+using RalneLin.Agent.Core.Model;
+using RalneLin.Agent.Core.Repository;
+using RalneLin.Agent.Core.Services;
+using RalneLin.Models.Common;
+using Xunit;
+
+namespace RalneLin.Tests.Agent
+{
+    /// <summary>
+    /// The agent's routes, asked of the HttpServer that IoC creates on 127.0.0.1:9090.
+    /// </summary>
+    [Collection("Agent")]
+    public class RoutesTests
+    {
+        private static readonly HttpClient Client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:9090") };
+        private readonly AgentFixture fixture;
+
+        public RoutesTests(AgentFixture fixture)
+        {
+            this.fixture = fixture;
+            fixture.Get<HttpServer>().StartServer();
+            fixture.Settings.SetTokenApp(null);
+        }
+
+        [Fact]
+        public async Task PingAndCrossDomainAnswer()
+        {
+            Assert.Equal("OK", await Client.GetStringAsync("/ping"));
+            var policy = await Client.GetAsync("/crossdomain.xml");
+            Assert.Equal("application/xml", policy.Content.Headers.ContentType.MediaType);
+            Assert.Contains("<allow-access-from domain=\"*\"", await policy.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task NextItemIsTheDefaultPlaceholderBeforeAnythingIsReserved()
+        {
+            var json = JObject.Parse(await Client.GetStringAsync("/15"));
+            Assert.Equal("placeholder", (string)json["type"]);
+            Assert.Equal(fixture.Settings.ClientEndpoint, (string)json["url"]);
+
+            foreach (var request in new[] { Get("/15?version=2.0"), Get("/15", ("version", "2.0")) })
+            {
+                var xml = XDocument.Parse(await (await Client.SendAsync(request)).Content.ReadAsStringAsync());
+                Assert.Equal("2.0", xml.Root.Element("Version").Value);
+                Assert.Equal("Placeholder", xml.Root.Element("Result").Element("ItemType").Value);
+            }
+
+            var page = await Client.GetStringAsync("/html/index.html");
+            Assert.Contains("No display configured", page);
+            Assert.Contains(fixture.Settings.ClientEndpoint, page);
+        }
+
+        [Fact]
+        public async Task AStoredPrintWhoseFileIsPresentIsTheNextItemInEveryForm()
+        {
+            Directory.CreateDirectory(fixture.Directories.Images);
+            File.WriteAllText(Path.Combine(fixture.Directories.Images, "ad16.jpg"), "jpg");
+            var print = new ReservedPrint { Id = Guid.NewGuid(), Duration = 16, FileName = "image/ad16.jpg", Type = FileType.Image };
+            fixture.Get<ReservedItemsRepository>().AddItem(print);
+            var confirmUrl = $"http://localhost:9090/confirm/16?printId={print.Id:N}&Version=2.0";
+
+            var json = JObject.Parse(await Client.GetStringAsync("/16"));
+            Assert.Equal("image", (string)json["type"]);
+            Assert.Equal(fixture.Directories.PublicFiles + "/image/ad16.jpg", (string)json["source"]);
+            Assert.Equal(confirmUrl, (string)json["confirmUrl"]);
+
+            var xml = XDocument.Parse(await Client.GetStringAsync("/16?version=2.0"));
+            Assert.Equal("Advertisement", xml.Root.Element("Result").Element("ItemType").Value);
+
+            var page = await Client.GetStringAsync("/html/16");
+            Assert.Contains("src=\"/image/ad16.jpg\"", page);
+            Assert.Contains(WebUtility.HtmlEncode(confirmUrl), page);
+        }
+
+        [Fact]
+        public async Task ConfirmTakesOnlyAPrintId()
+        {
+            Assert.Equal("OK", await Client.GetStringAsync($"/confirm/15?printId={Guid.NewGuid():N}"));
+            var bad = await Client.GetAsync("/confirm/15?printId=xyz");
+            Assert.Equal(HttpStatusCode.BadRequest, bad.StatusCode);
+            Assert.Equal("Could not parse print id: xyz", await bad.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task OemNeedsATokenAndAPairedDisplay()
+        {
+            var blank = await Client.PostAsync("/oem", new FormUrlEncodedContent(new Dictionary<string, string> { ["token"] = "" }));
+            Assert.Equal(HttpStatusCode.BadRequest, blank.StatusCode);
+            var unpaired = await Client.PostAsync("/oem", new FormUrlEncodedContent(new Dictionary<string, string> { ["token"] = "oem-1" }));
+            Assert.Equal(HttpStatusCode.PreconditionFailed, unpaired.StatusCode);
+            Assert.Equal("Display not configured", await unpaired.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task SendZipsTheLogs()
+        {
+            Assert.Equal("OK", await Client.GetStringAsync("/send"));
+            var sent = ((TestLogSender)fixture.Get<LogSenderService>()).Sent;
+            Assert.Equal(fixture.Directories.Logs, sent.DirectoryName);
+            Assert.True(sent.Exists && sent.Extension == ".zip");
+        }
+
+        [Fact]
+        public async Task PublicFilesAreServedWithTheirType()
+        {
+            Directory.CreateDirectory(fixture.Directories.Images);
+            File.WriteAllBytes(Path.Combine(fixture.Directories.Images, "pic.png"), new byte[] { 1, 2, 3 });
+            var response = await Client.GetAsync("/image/pic.png");
+            Assert.Equal("image/png", response.Content.Headers.ContentType.MediaType);
+            Assert.Equal(new byte[] { 1, 2, 3 }, await response.Content.ReadAsByteArrayAsync());
+            Assert.Equal(HttpStatusCode.NotFound, (await Client.GetAsync("/image/none.png")).StatusCode);
+        }
+
+        [Fact]
+        public async Task AServerThatStopsAnsweringIsRestarted()
+        {
+            var server = fixture.Get<HttpServer>();
+            Assert.True(await server.IsServerRunning());
+            server.StopServer();
+            Assert.False(await server.IsServerRunning());
+
+            Assert.Equal(nameof(HttpServer.RestartServer), server.OnServerNotResponding.Method.Name);
+            server.OnServerNotResponding();
+            Assert.True(await server.IsServerRunning());
+        }
+
+        private static HttpRequestMessage Get(string uri, (string name, string value) header = default)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, uri);
+            if (header.name != null)
+            {
+                request.Headers.Add(header.name, header.value);
+            }
+            return request;
+        }
+    }
+}
