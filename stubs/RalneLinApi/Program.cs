@@ -54,6 +54,7 @@ app.MapGet("/api/agent/{tokenApp}/advertisements", (string tokenApp, HttpRequest
 app.MapPost("/api/agent/{tokenApp}/oem", (string tokenApp, string token) =>
 {
     if (!(state.FindByToken(tokenApp) is { } display)) return Results.Unauthorized();
+    if (string.IsNullOrWhiteSpace(token)) return Results.BadRequest();
     state.LinkOem(display, token);
     return Results.NoContent();
 });
@@ -61,7 +62,9 @@ app.MapPost("/api/agent/displays/{displayId:int}/logs", async (int displayId, Ht
 {
     var display = FindByBearer(request);
     if (display == null || display.Model.DisplayId != displayId) return Results.Unauthorized();
-    state.AddLogs(display, await ReadJson<byte[]>(request));
+    var zip = await ReadJson<byte[]>(request);
+    if (zip == null) return Results.BadRequest();
+    state.AddLogs(display, zip);
     return Results.NoContent();
 });
 

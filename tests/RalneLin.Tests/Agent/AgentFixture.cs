@@ -16,25 +16,28 @@ namespace RalneLin.Tests.Agent
     /// The platform's parts (service manager, log sender, device info, telemetry) are the small
     /// test versions below.
     /// </summary>
-    public class AgentFixture
+    public class AgentFixture : IDisposable
     {
         public AgentFixture()
         {
+            Server = ApiServer.Start();
             Root = Directory.CreateTempSubdirectory("ralnelin-agent-").FullName;
             Directories = new ApplicationDirectories(Path.Combine(Root, "data"), Path.Combine(Root, "logs"), Path.Combine(Root, "temp"));
             Directory.CreateDirectory(Directories.Data);
             Directory.CreateDirectory(Directories.Logs);
-            Environment.SetEnvironmentVariable("RALNELIN_API_ENDPOINT", ApiEndpoint);
-            Environment.SetEnvironmentVariable("RALNELIN_CLIENT_ENDPOINT", ApiEndpoint + "/site");
+            Environment.SetEnvironmentVariable("RALNELIN_API_ENDPOINT", Server.Url);
+            Environment.SetEnvironmentVariable("RALNELIN_CLIENT_ENDPOINT", Server.Url);
             IoC.Init<TestDeviceInfoProvider>(Directories, typeof(TestServiceManager), typeof(TestLogSender),
                 new[] { typeof(TestDeviceInfoProvider) }, new TestTelemetry(), "Main");
             IoC.EnsureInitialized();
         }
 
         /// <summary>
-        /// Nothing listens here until a test starts the stand-in server on it.
+        /// The stand-in of the network's server that the agent's settings point at.
         /// </summary>
-        public string ApiEndpoint { get; } = "http://127.0.0.1:" + FreePort();
+        public ApiServer Server { get; }
+
+        public void Dispose() => Server.Dispose();
 
         public string Root { get; }
 
@@ -43,15 +46,6 @@ namespace RalneLin.Tests.Agent
         public T Get<T>() => IoC.Services.GetRequiredService<T>();
 
         public ApplicationSettings Settings => Get<ApplicationSettings>();
-
-        public static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         public static async Task WaitFor(Func<bool> condition, int seconds = 10)
         {

@@ -80,7 +80,7 @@ namespace RalneLin.Tests.Agent
         {
             var manager = fixture.Get<DownloadManager>();
             var item = manager.CreateDownloadItem(new Uri("/files/a.jpg?v=2", UriKind.Relative), FileType.Image, FilePath.Advertisements);
-            Assert.Equal(new Uri(fixture.ApiEndpoint + "/files/a.jpg?v=2"), item.Url);
+            Assert.Equal(new Uri(fixture.Server.Url + "/files/a.jpg?v=2"), item.Url);
             Assert.Equal("a.jpg", item.FileName);
 
             // The same file for the same folder is the same download, from whatever URL.

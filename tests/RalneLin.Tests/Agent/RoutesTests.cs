@@ -43,20 +43,20 @@ namespace RalneLin.Tests.Agent
         [Fact]
         public async Task NextItemIsTheDefaultPlaceholderBeforeAnythingIsReserved()
         {
-            var json = JObject.Parse(await Client.GetStringAsync("/15"));
+            fixture.Get<ReservedItemsRepository>().RemoveItem(17);
+            var displayUrl = fixture.Settings.CurrentDisplay.GetDisplaysUrl(fixture.Settings);
+            var json = JObject.Parse(await Client.GetStringAsync("/17"));
             Assert.Equal("placeholder", (string)json["type"]);
-            Assert.Equal(fixture.Settings.ClientEndpoint, (string)json["url"]);
+            Assert.Equal(displayUrl, (string)json["url"]);
 
-            foreach (var request in new[] { Get("/15?version=2.0"), Get("/15", ("version", "2.0")) })
+            foreach (var request in new[] { Get("/17?version=2.0"), Get("/17", ("version", "2.0")) })
             {
                 var xml = XDocument.Parse(await (await Client.SendAsync(request)).Content.ReadAsStringAsync());
                 Assert.Equal("2.0", xml.Root.Element("Version").Value);
                 Assert.Equal("Placeholder", xml.Root.Element("Result").Element("ItemType").Value);
             }
 
-            var page = await Client.GetStringAsync("/html/index.html");
-            Assert.Contains("No display configured", page);
-            Assert.Contains(fixture.Settings.ClientEndpoint, page);
+            Assert.Contains(displayUrl, await Client.GetStringAsync("/html/index.html"));
         }
 
         [Fact]

@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+
+namespace RalneLin.Tests
+{
+    /// <summary>
+    /// The stand-in of the network's server (stubs/RalneLinApi) as a child process on a free
+    /// loopback port, with a temporary content folder.
+    /// </summary>
+    public sealed class ApiServer : IDisposable
+    {
+        private readonly Process process;
+
+        private ApiServer(Process process, string url, string content)
+        {
+            this.process = process;
+            Url = url;
+            Content = content;
+            Client = new HttpClient { BaseAddress = new Uri(url) };
+        }
+
+        public string Url { get; }
+
+        public string Content { get; }
+
+        public HttpClient Client { get; }
+
+        public static string RepositoryRoot
+        {
+            get
+            {
+                var dir = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "RalneLin.sln")))
+                {
+                    dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+                }
+                return dir;
+            }
+        }
+
+        public static ApiServer Start()
+        {
+            var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+            var dll = Path.Combine(RepositoryRoot, "stubs", "RalneLinApi", "bin", configuration, "net10.0", "RalneLinApi.dll");
+            var content = Directory.CreateTempSubdirectory("ralnelin-content-").FullName;
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+            foreach (var argument in new[] { dll, "--urls", "http://127.0.0.1:0", "--content", content })
+            {
+                start.ArgumentList.Add(argument);
+            }
+            var process = Process.Start(start);
+            var listening = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            process.OutputDataReceived += (_, e) =>
+            {
+                if (e.Data?.StartsWith("RalneLinApi listening on ") == true)
+                {
+                    listening.TrySetResult(e.Data.Substring("RalneLinApi listening on ".Length).Split(' ')[0]);
+                }
+            };
+            process.BeginOutputReadLine();
+            return new ApiServer(process, listening.Task.WaitAsync(TimeSpan.FromSeconds(60)).GetAwaiter().GetResult(), content);
+        }
+
+        /// <summary>
+        /// Puts a file of the given kind ("ads" or "placeholders") and duration in the content folder.
+        /// </summary>
+        public string AddFile(string kind, short seconds, string name, byte[] bytes)
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Content, kind, seconds.ToString()));
+            var path = Path.Combine(folder.FullName, name);
+            File.WriteAllBytes(path, bytes);
+            return path;
+        }
+
+        /// <summary>
+        /// Confirms the pin on the server's own page, as the display's owner does; gives the display's id.
+        /// </summary>
+        public async Task<int> ConfirmPin(string pin, string name, string company = "")
+        {
+            var page = await Client.PostAsync("/display/new", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["pin"] = pin, ["name"] = name, ["company"] = company, ["language"] = "en"
+            }));
+            return int.Parse(Regex.Match(await page.Content.ReadAsStringAsync(), "id=\"displayId\">(\\d+)<").Groups[1].Value);
+        }
+
+        public async Task<JObject> Describe(int displayId)
+            => JObject.Parse(await Client.GetStringAsync("/displays/" + displayId));
+
+        public void Dispose()
+        {
+            if (!process.HasExited)
+            {
+                process.Kill(true);
+            }
+            process.WaitForExit();
+            Directory.Delete(Content, true);
+        }
+    }
+}
