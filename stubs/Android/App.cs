@@ -1,6 +1,6 @@
 // Stands in for Android's Android.App: the application, activities and fragments with their
-// lifecycle in Android's order, dialogs, pending intents, alarms, services and the activity manager,
-// all in this process and on the main thread of Android.Host.Device.
+// lifecycle in Android's order, dialogs, pending intents, alarms, services with their notification
+// and the activity manager, all in this process and on the main thread of Android.Host.Device.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -427,6 +427,15 @@ namespace Android.App
         /// </summary>
         internal string Key => $"{activity}|{requestCode}|{intent.FilterKey}";
 
+        internal bool IsActivity => activity;
+
+        internal Intent Intent => intent;
+
+        public override string ToString()
+        {
+            return $"PendingIntent{{{(activity ? "activity" : "broadcast")} {intent}}}";
+        }
+
         internal void Send()
         {
             if (activity)
@@ -451,19 +460,22 @@ namespace Android.App
         internal static readonly AlarmManager Instance = new AlarmManager();
 
         readonly Dictionary<string, Timer> alarms = new Dictionary<string, Timer>();
+        readonly Dictionary<Timer, (PendingIntent Operation, long TriggerAtMillis)> pending = new Dictionary<Timer, (PendingIntent, long)>();
 
         /// <summary>
         /// Sends the operation at the wall-clock time (ms since 1970) on a timer; an alarm set
-        /// with the same PendingIntent replaces the earlier one.
+        /// with the same PendingIntent replaces the earlier one. Each set is logged.
         /// </summary>
         public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation)
         {
             var key = operation.Key;
             var delay = Math.Max(0, triggerAtMillis - Java.Lang.JavaSystem.CurrentTimeMillis());
+            Android.Util.Log.Debug("AlarmManager", $"set {type} in {delay} ms: {operation}");
             lock (alarms)
             {
                 if (alarms.Remove(key, out var earlier))
                 {
+                    pending.Remove(earlier);
                     earlier.Dispose();
                 }
                 Timer timer = null;
@@ -476,11 +488,24 @@ namespace Android.App
                             return;
                         }
                         alarms.Remove(key);
+                        pending.Remove(timer);
                     }
                     timer.Dispose();
                     operation.Send();
                 }, null, delay, Timeout.Infinite);
                 alarms[key] = timer;
+                pending[timer] = (operation, triggerAtMillis);
+            }
+        }
+
+        /// <summary>
+        /// The alarms not gone off yet that start an activity, with the time each is due.
+        /// </summary>
+        internal List<(Intent Intent, long TriggerAtMillis)> PendingActivities()
+        {
+            lock (alarms)
+            {
+                return pending.Values.Where(p => p.Operation.IsActivity).Select(p => (p.Operation.Intent, p.TriggerAtMillis)).ToList();
             }
         }
     }
@@ -553,8 +578,29 @@ namespace Android.App
     /// </summary>
     public abstract class Service : Context
     {
+        bool foreground;
+
         public virtual void OnCreate()
         {
+        }
+
+        public abstract IBinder OnBind(Intent intent);
+
+        /// <summary>
+        /// The service's notification, whose channel the app must have created, is shown (printed)
+        /// when the service first goes foreground.
+        /// </summary>
+        public void StartForeground(int id, Notification notification)
+        {
+            if (!NotificationManager.Instance.Channels.Contains(notification.ChannelId))
+            {
+                throw new ArgumentException($"Bad notification for startForeground: invalid channel {notification.ChannelId}");
+            }
+            if (!foreground)
+            {
+                foreground = true;
+                Console.WriteLine($"Notification: {notification.Title}: {notification.Text}");
+            }
         }
 
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
@@ -565,6 +611,80 @@ namespace Android.App
         public virtual void OnDestroy()
         {
         }
+    }
+
+    public enum NotificationImportance
+    {
+        Low = 2
+    }
+
+    public class NotificationChannel : Java.Lang.Object
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance)
+        {
+            Id = id;
+        }
+
+        internal string Id { get; }
+    }
+
+    public sealed class NotificationManager : Java.Lang.Object
+    {
+        internal static readonly NotificationManager Instance = new NotificationManager();
+
+        internal HashSet<string> Channels { get; } = new HashSet<string>();
+
+        public void CreateNotificationChannel(NotificationChannel channel)
+        {
+            Channels.Add(channel.Id);
+        }
+    }
+
+    public class Notification : Java.Lang.Object
+    {
+        internal string ChannelId { get; private set; }
+        internal string Title { get; private set; }
+        internal string Text { get; private set; }
+
+        public class Builder : Java.Lang.Object
+        {
+            readonly Notification notification = new Notification();
+
+            public Builder(Context context, string channelId)
+            {
+                notification.ChannelId = channelId;
+            }
+
+            public Builder SetContentTitle(string title)
+            {
+                notification.Title = title;
+                return this;
+            }
+
+            public Builder SetContentText(string text)
+            {
+                notification.Text = text;
+                return this;
+            }
+
+            public Builder SetSmallIcon(int icon)
+            {
+                // An id that is not one of the app's drawables fails, as on Android.
+                Package.ResourceName("Drawable", icon);
+                return this;
+            }
+
+            public Notification Build()
+            {
+                return notification;
+            }
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute
+    {
+        public string Process { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -750,16 +870,18 @@ namespace Android.App
         }
 
         /// <summary>
-        /// Delivers the broadcast to the receiver it names, else to those whose filters take it,
-        /// each a new instance, on the main thread.
+        /// Delivers the broadcast to the receiver it names, when its [BroadcastReceiver] declares it
+        /// in the manifest, else to those whose filters take it, each a new instance, on the main
+        /// thread. Gives how many took it.
         /// </summary>
-        internal static void SendBroadcast(Intent intent)
+        internal static int SendBroadcast(Intent intent)
         {
-            var receivers = intent.Component != null ? new[] { intent.Component } : Package.Receivers(intent);
+            var receivers = (intent.Component != null ? new[] { intent.Component }.Where(Package.Declared) : Package.Receivers(intent)).ToList();
             foreach (var type in receivers)
             {
                 ((BroadcastReceiver)Activator.CreateInstance(type)).OnReceive(Application.Context, intent);
             }
+            return receivers.Count;
         }
     }
 }

@@ -1,5 +1,6 @@
-// Stands in for Android's Android.Content and Android.Content.PM: the context of the app's one
-// process, intents, broadcast receivers and the package manager, over Android.Host's package.
+// Stands in for Android's Android.Content, Android.Content.PM and Android.Net: the context of the
+// app's one process, intents, broadcast receivers, the package manager and content URIs, over
+// Android.Host's package.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,7 @@ namespace Android.Content
     {
         public const string ActivityService = "activity";
         public const string AlarmService = "alarm";
+        public const string NotificationService = "notification";
 
         public Context ApplicationContext => Application.Context;
 
@@ -42,7 +44,7 @@ namespace Android.Content
         }
 
         /// <summary>
-        /// The ActivityManager or the AlarmManager; null for any other name.
+        /// The ActivityManager, AlarmManager or NotificationManager; null for any other name.
         /// </summary>
         public Java.Lang.Object GetSystemService(string name)
         {
@@ -50,6 +52,7 @@ namespace Android.Content
             {
                 ActivityService => ActivityManager.Instance,
                 AlarmService => AlarmManager.Instance,
+                NotificationService => NotificationManager.Instance,
                 _ => null
             };
         }
@@ -93,6 +96,10 @@ namespace Android.Content
         public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
         public const string ActionLockedBootCompleted = "android.intent.action.LOCKED_BOOT_COMPLETED";
         public const string ActionMyPackageReplaced = "android.intent.action.MY_PACKAGE_REPLACED";
+        public const string ActionSend = "android.intent.action.SEND";
+        public const string ExtraEmail = "android.intent.extra.EMAIL";
+        public const string ExtraStream = "android.intent.extra.STREAM";
+        public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryHome = "android.intent.category.HOME";
         public const string CategoryLeanbackLauncher = "android.intent.category.LEANBACK_LAUNCHER";
@@ -117,6 +124,8 @@ namespace Android.Content
         internal Type Component { get; }
 
         internal ActivityFlags Flags { get; private set; }
+
+        internal string Type { get; private set; }
 
         internal List<string> Categories { get; } = new List<string>();
 
@@ -143,7 +152,31 @@ namespace Android.Content
             return this;
         }
 
+        public Intent SetType(string type)
+        {
+            Type = type;
+            return this;
+        }
+
         public Intent PutExtra(string name, bool value)
+        {
+            extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, string value)
+        {
+            extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, string[] value)
+        {
+            extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, Android.OS.IParcelable value)
         {
             extras[name] = value;
             return this;
@@ -154,9 +187,10 @@ namespace Android.Content
             var parts = new List<string>();
             if (Action != null) parts.Add($"act={Action}");
             if (Categories.Count > 0) parts.Add($"cat=[{string.Join(",", Categories)}]");
+            if (Type != null) parts.Add($"typ={Type}");
             if (Flags != 0) parts.Add($"flg=0x{(int)Flags:x}");
             if (Component != null) parts.Add($"cmp={Package.Name}/{Component.FullName}");
-            if (extras.Count > 0) parts.Add($"extras={{{string.Join(", ", extras.Select(e => $"{e.Key}={e.Value}"))}}}");
+            if (extras.Count > 0) parts.Add($"extras={{{string.Join(", ", extras.Select(e => $"{e.Key}={(e.Value is string[] a ? $"[{string.Join(", ", a)}]" : e.Value)}"))}}}");
             return $"Intent {{ {string.Join(" ", parts)} }}";
         }
     }
@@ -174,6 +208,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
+        GrantReadUriPermission = 0x1,
         ClearTask = 0x8000,
         ClearTop = 0x4000000,
         NewTask = 0x10000000
@@ -245,5 +280,26 @@ namespace Android.Content.PM
         public string DataDir { get; }
 
         public string ProcessName { get; }
+    }
+}
+
+namespace Android.Net
+{
+    /// <summary>
+    /// A content: URI, as a content provider hands it out.
+    /// </summary>
+    public sealed class Uri : Java.Lang.Object, Android.OS.IParcelable
+    {
+        readonly string uri;
+
+        internal Uri(string uri)
+        {
+            this.uri = uri;
+        }
+
+        public override string ToString()
+        {
+            return uri;
+        }
     }
 }

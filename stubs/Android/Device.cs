@@ -57,9 +57,12 @@ namespace Android.Host
                 return;
             }
             Wait(action);
-            while (queue.Count > 0)
+            // Checked on the main thread, where nothing else runs meanwhile: from another thread,
+            // an item just taken from the queue but still running would look done.
+            var idle = false;
+            while (!idle)
             {
-                Wait(() => { });
+                Wait(() => idle = queue.Count == 0);
             }
         }
 
@@ -151,11 +154,24 @@ namespace Android.Host
 
         /// <summary>
         /// Sends a broadcast as the system does (BOOT_COMPLETED, MY_PACKAGE_REPLACED): to the
-        /// receivers whose [BroadcastReceiver]/[IntentFilter] take it.
+        /// receivers whose [BroadcastReceiver]/[IntentFilter] take it, or to the one receiver that
+        /// an explicit intent names. Gives how many took it.
         /// </summary>
-        public static void SendBroadcast(Intent intent)
+        public static int SendBroadcast(Intent intent)
         {
-            Run(() => ActivityThread.SendBroadcast(intent));
+            var taken = 0;
+            Run(() => taken = ActivityThread.SendBroadcast(intent));
+            return taken;
+        }
+
+        /// <summary>
+        /// The alarms set and not gone off yet that start one of the app's activities, with the
+        /// wall-clock time (ms since 1970) each is due. Android's alarms outlive the app's process
+        /// and start it again; these end with this process, so a launcher that ends it hands them on.
+        /// </summary>
+        public static IList<(Intent Intent, long TriggerAtMillis)> ActivityAlarms()
+        {
+            return AlarmManager.Instance.PendingActivities();
         }
 
         static void Loop()

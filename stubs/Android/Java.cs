@@ -15,6 +15,24 @@ namespace Java.Lang
         }
     }
 
+    /// <summary>
+    /// The Java class that Xamarin binds to a .NET type; here named as the type is.
+    /// </summary>
+    public sealed class Class : Object
+    {
+        Class(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+
+        public static Class FromType(Type type)
+        {
+            return new Class(type.FullName);
+        }
+    }
+
     public static class JavaSystem
     {
         public static void Exit(int status)

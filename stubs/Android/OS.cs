@@ -3,9 +3,24 @@
 // unhandled-exception event.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace Android.OS
 {
+    /// <summary>
+    /// What an intent can carry across processes.
+    /// </summary>
+    public interface IParcelable
+    {
+    }
+
+    /// <summary>
+    /// The interface a bound service hands out; this app binds none.
+    /// </summary>
+    public interface IBinder
+    {
+    }
+
     public class Bundle : Java.Lang.Object
     {
         readonly Dictionary<string, string> strings = new Dictionary<string, string>();
@@ -28,8 +43,42 @@ namespace Android.OS
         Q = 29
     }
 
+    /// <summary>
+    /// The stand-in device: the host's machine name and processor; what a maker burns into a real
+    /// build (maker, model, board, bootloader) is "unknown", as Android reports a value it lacks.
+    /// </summary>
     public static class Build
     {
+        const string Unknown = "unknown";
+
+        public static string Manufacturer => Unknown;
+
+        public static string Model => Unknown;
+
+        public static string Board => Unknown;
+
+        public static string Bootloader => Unknown;
+
+        public static string Device => Environment.MachineName;
+
+        public static string Hardware => RuntimeInformation.ProcessArchitecture.ToString().ToLowerInvariant();
+
+        public static string CpuAbi => RuntimeInformation.ProcessArchitecture switch
+        {
+            Architecture.X64 => "x86_64",
+            Architecture.X86 => "x86",
+            Architecture.Arm64 => "arm64-v8a",
+            Architecture.Arm => "armeabi-v7a",
+            _ => Unknown
+        };
+
+        /// <summary>
+        /// Empty: the device has no second ABI.
+        /// </summary>
+        public static string CpuAbi2 => "";
+
+        public static string Fingerprint => $"{Manufacturer}/{Model}/{Device}:{VERSION.Release}/{VERSION.Codename}:user/release-keys";
+
         /// <summary>
         /// The stand-in device runs a release build of Android 10.
         /// </summary>
@@ -38,6 +87,8 @@ namespace Android.OS
             public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;
 
             public static string Codename => "REL";
+
+            public static string Release => "10";
         }
     }
 
@@ -60,6 +111,11 @@ namespace Android.Util
         public static void Debug(string tag, string msg)
         {
             Console.Error.WriteLine($"D/{tag}: {msg}");
+        }
+
+        public static void Error(string tag, string msg)
+        {
+            Console.Error.WriteLine($"E/{tag}: {msg}");
         }
     }
 }

@@ -25,6 +25,7 @@ namespace Android.Host
         static readonly Dictionary<(string, string), int> ids = new Dictionary<(string, string), int>();
         static Dictionary<string, string> strings;
         static List<string> permissions;
+        static XElement manifest;
         static string folder;
 
         internal static Assembly Assembly { get; private set; }
@@ -37,7 +38,7 @@ namespace Android.Host
         {
             Assembly = app;
             folder = Path.GetDirectoryName(app.Location);
-            var manifest = XDocument.Load(Path.Combine(folder, "AndroidManifest.xml")).Root;
+            manifest = XDocument.Load(Path.Combine(folder, "AndroidManifest.xml")).Root;
             Name = (string)manifest.Attribute("package");
             permissions = manifest.Elements("uses-permission").Select(e => (string)e.Attribute(AndroidNs + "name")).ToList();
 
@@ -98,6 +99,22 @@ namespace Android.Host
         }
 
         /// <summary>
+        /// The manifest's provider of this authority; null when there is none.
+        /// </summary>
+        internal static XElement Provider(string authority)
+        {
+            return manifest.Element("application")?.Elements("provider").FirstOrDefault(p => (string)p.Attribute(AndroidNs + "authorities") == authority);
+        }
+
+        /// <summary>
+        /// A resource of Resources/xml named as the manifest names it (@xml/name).
+        /// </summary>
+        internal static XElement Xml(string reference)
+        {
+            return XDocument.Load(Path.Combine(folder, "Resources", "xml", reference.Substring(reference.IndexOf('/') + 1) + ".xml")).Root;
+        }
+
+        /// <summary>
         /// The folder, created if missing, as Android's getFilesDir and the like do.
         /// </summary>
         internal static Java.IO.File Folder(string path)
@@ -145,13 +162,21 @@ namespace Android.Host
         }
 
         /// <summary>
+        /// A receiver class that its [BroadcastReceiver] puts in the manifest, enabled.
+        /// </summary>
+        internal static bool Declared(Type type)
+        {
+            return type.IsSubclassOf(typeof(BroadcastReceiver)) && !type.IsAbstract && type.GetCustomAttribute<BroadcastReceiverAttribute>()?.Enabled == true;
+        }
+
+        /// <summary>
         /// The enabled [BroadcastReceiver] classes with an [IntentFilter] that takes the intent's
         /// action and every category of it, highest priority first.
         /// </summary>
         internal static IEnumerable<Type> Receivers(Intent intent)
         {
             return Assembly.GetTypes()
-                .Where(t => t.IsSubclassOf(typeof(BroadcastReceiver)) && !t.IsAbstract && t.GetCustomAttribute<BroadcastReceiverAttribute>()?.Enabled == true)
+                .Where(Declared)
                 .SelectMany(t => t.GetCustomAttributes<IntentFilterAttribute>()
                     .Where(f => f.Actions.Contains(intent.Action) && intent.Categories.All(c => f.Categories?.Contains(c) == true))
                     .Select(f => (Type: t, f.Priority)))

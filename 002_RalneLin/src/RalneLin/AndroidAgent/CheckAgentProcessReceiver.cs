@@ -11,6 +11,7 @@ namespace RalneLin.AndroidAgent
     /// Alarm target scheduled by MainActivity; if no running process carries the package name, it
     /// exits the current process and relaunches the agent.
     /// </summary>
+    [BroadcastReceiver(Enabled = true, Exported = false)]
     public class CheckAgentProcessReceiver: BroadcastReceiver
     {
         string packageName = "com.ralnelin.agent2";

@@ -70,6 +70,7 @@ namespace RalneLin.AndroidAgent
             MainApplication.Activity = this;
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.Main);
+            ConfigureAlarmCheckAgentProcess();
             // A restored instance keeps its fragment, so setup only runs on a fresh start.
             if (savedInstanceState == null)
             {

@@ -56,6 +56,7 @@ namespace RalneLin.AndroidAgent
             base.OnCreate();
 
             Instance = this;
+            Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser += AndroidEnvironmentOnUnhandledExceptionRaiser;
 
             TelemetryClient = new AndroidAsyncTelemetryClient(this);
 

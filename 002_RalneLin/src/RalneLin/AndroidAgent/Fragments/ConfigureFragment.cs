@@ -121,7 +121,7 @@ public class ConfigureFragment : Android.App.Fragment
 
         if (pairCodeService == null)
         {
-            var options = new PairCodeService.Options(DisplayPlatformType.RalneLinNativeAndroid, StatusChanged);
+            var options = new PairCodeService.Options(DisplayPlatformType.Android, StatusChanged);
             // Built from the scoped provider so its dependencies live only while the page is
             // resumed.
             pairCodeService = ActivatorUtilities.CreateInstance<PairCodeService>(serviceScope.ServiceProvider, options);
@@ -226,18 +226,18 @@ public class ConfigureFragment : Android.App.Fragment
     {
         switch (status)
         {
-            case PairCodeService.PairCodeStatus.Requesting:
+            case PairCodeService.PairCodeStatus.NewPairCode:
                 // The status arrives while pairCodeService is still set, because OnPause clears it
                 // only after disposing the service.
                 ShowPin(pairCodeService!.PairCode!);
                 break;
-            case PairCodeService.PairCodeStatus.ServerError:
+            case PairCodeService.PairCodeStatus.ErrorGettingPairCode:
                 ShowErrorMessage(GetString(Resource.String.cannot_connect_server), null);
                 break;
-            case PairCodeService.PairCodeStatus.InvalidCode:
+            case PairCodeService.PairCodeStatus.ErrorLinkingDevice:
                 ShowErrorMessage(GetString(Resource.String.invalid_configuration_code), pairCodeService!.PairCode!);
                 break;
-            case PairCodeService.PairCodeStatus.Paired:
+            case PairCodeService.PairCodeStatus.Done:
                 callback!.Configured();
                 break;
         }
