@@ -188,9 +188,13 @@ namespace RalneLin.Agent.Core.Services
 				onChange(PairCodeStatus.ErrorLinkingDevice);
 			}
 
-			// Reached only when pairing is not yet done and the service is not disposed; the Done
-			// path returns before this and has nulled the timer.
-			this._pairTimer.Start();
+			// Reached only when pairing is not yet done; the Done path returns before this and has
+			// nulled the timer. A service disposed during the attempt has disposed its timer, so it
+			// is not started again.
+			lock (this)
+			{
+				if (!disposed.IsCancellationRequested) this._pairTimer.Start();
+			}
 		}
 
 		private void ThrowIfDisposed()
