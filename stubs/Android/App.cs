@@ -561,28 +561,20 @@ namespace Android.App
 
     public enum StartCommandResult
     {
-        Sticky = 1,
-        NotSticky = 2
+        Sticky = 1
     }
 
-    [Flags]
     public enum StartCommandFlags
     {
-        Redelivery = 1,
-        Retry = 2
     }
 
     /// <summary>
     /// A service runs in this process: started by Context.StartService or StartForegroundService
-    /// (OnCreate once, then OnStartCommand), ended by Context.StopService (OnDestroy).
+    /// (created once, then OnStartCommand), ended by Context.StopService (OnDestroy).
     /// </summary>
     public abstract class Service : Context
     {
         bool foreground;
-
-        public virtual void OnCreate()
-        {
-        }
 
         public abstract IBinder OnBind(Intent intent);
 
@@ -752,15 +744,12 @@ namespace Android.App
 
         /// <summary>
         /// The top activity pauses, the new one is created, started and resumed, then the one
-        /// below stops; ClearTask ends every earlier activity, ClearTop those from an earlier
-        /// instance of the same class up.
+        /// below stops; ClearTask ends every earlier activity.
         /// </summary>
         static void Launch(Intent intent)
         {
             var top = Top;
-            var cleared = (intent.Flags & ActivityFlags.ClearTask) != 0 ? activities.ToList()
-                : (intent.Flags & ActivityFlags.ClearTop) != 0 ? activities.SkipWhile(a => a.GetType() != intent.Component).ToList()
-                : new List<Activity>();
+            var cleared = (intent.Flags & ActivityFlags.ClearTask) != 0 ? activities.ToList() : new List<Activity>();
             top?.MoveTo(2);
             var activity = (Activity)Activator.CreateInstance(intent.Component);
             activities.Add(activity);
@@ -820,22 +809,16 @@ namespace Android.App
             Device.Post(() =>
             {
                 Service service;
-                bool create;
                 lock (services)
                 {
                     if (!services.TryGetValue(type, out service))
                     {
                         return;
                     }
-                    create = service == null;
-                    if (create)
+                    if (service == null)
                     {
                         services[type] = service = (Service)Activator.CreateInstance(type);
                     }
-                }
-                if (create)
-                {
-                    service.OnCreate();
                 }
                 service.OnStartCommand(intent, 0, Interlocked.Increment(ref startId));
             });

@@ -221,12 +221,6 @@ namespace Android.Content
 
     public enum TrimMemory
     {
-        RunningModerate = 5,
-        RunningLow = 10,
-        RunningCritical = 15,
-        UiHidden = 20,
-        Background = 40,
-        Moderate = 60,
         Complete = 80
     }
 }

@@ -185,19 +185,15 @@ namespace Android.Host
                 }
                 catch (Exception ex)
                 {
-                    var handled = false;
                     try
                     {
-                        handled = AndroidEnvironment.Raise(ex);
+                        AndroidEnvironment.Raise();
                     }
                     catch (Exception)
                     {
                     }
-                    if (!handled)
-                    {
-                        Console.Error.WriteLine($"FATAL EXCEPTION: main{Environment.NewLine}{ex}");
-                        Exit(1);
-                    }
+                    Console.Error.WriteLine($"FATAL EXCEPTION: main{Environment.NewLine}{ex}");
+                    Exit(1);
                 }
             }
         }
@@ -227,11 +223,6 @@ namespace Android.Host
             public override void Post(SendOrPostCallback d, object state)
             {
                 queue.Add(() => d(state));
-            }
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                Run(() => d(state));
             }
         }
     }

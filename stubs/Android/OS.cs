@@ -140,29 +140,18 @@ namespace Android.Runtime
 
     public class RaiseThrowableEventArgs : EventArgs
     {
-        public RaiseThrowableEventArgs(Exception e)
-        {
-            Exception = e;
-        }
-
-        public Exception Exception { get; }
-
-        public bool Handled { get; set; }
     }
 
     public static class AndroidEnvironment
     {
         /// <summary>
-        /// Raised for an exception left unhandled on the main thread; unless a handler marks it
-        /// handled, the process then ends.
+        /// Raised for an exception left unhandled on the main thread; the process then ends.
         /// </summary>
         public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
 
-        internal static bool Raise(Exception e)
+        internal static void Raise()
         {
-            var args = new RaiseThrowableEventArgs(e);
-            UnhandledExceptionRaiser?.Invoke(null, args);
-            return args.Handled;
+            UnhandledExceptionRaiser?.Invoke(null, new RaiseThrowableEventArgs());
         }
     }
 }

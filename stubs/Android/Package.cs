@@ -51,8 +51,6 @@ namespace Android.Host
             ExternalDir = Path.Combine(root, "storage", "emulated", "0", "Android", "data", Name);
             GrantsFile = Path.Combine(root, "data", "system", Name + ".permissions");
 
-            names.Clear();
-            ids.Clear();
             var resource = app.GetTypes().Single(t => t.Name == "Resource" && !t.IsNested);
             foreach (var kind in resource.GetNestedTypes())
             {
@@ -63,7 +61,6 @@ namespace Android.Host
                     ids[(kind.Name, field.Name)] = id;
                 }
             }
-            strings = null;
         }
 
         /// <summary>
@@ -171,14 +168,14 @@ namespace Android.Host
 
         /// <summary>
         /// The enabled [BroadcastReceiver] classes with an [IntentFilter] that takes the intent's
-        /// action and every category of it, highest priority first.
+        /// action, highest priority first.
         /// </summary>
         internal static IEnumerable<Type> Receivers(Intent intent)
         {
             return Assembly.GetTypes()
                 .Where(Declared)
                 .SelectMany(t => t.GetCustomAttributes<IntentFilterAttribute>()
-                    .Where(f => f.Actions.Contains(intent.Action) && intent.Categories.All(c => f.Categories?.Contains(c) == true))
+                    .Where(f => f.Actions.Contains(intent.Action))
                     .Select(f => (Type: t, f.Priority)))
                 .OrderByDescending(r => r.Priority)
                 .Select(r => r.Type)

@@ -15,7 +15,6 @@ namespace Android.Views
     public enum ViewStates
     {
         Visible = 0,
-        Invisible = 4,
         Gone = 8
     }
 
@@ -137,7 +136,7 @@ namespace Android.Views
 
         /// <summary>
         /// A tag names a class of Android.Widget or Android.Views; of the android: attributes it
-        /// reads id, text (a @string/ or plain) and visibility.
+        /// reads id, text (a @string/) and visibility.
         /// </summary>
         View Create(XElement element)
         {
@@ -154,7 +153,7 @@ namespace Android.Views
                         view.Id = Package.ResourceId("Id", value.Substring(value.IndexOf('/') + 1));
                         break;
                     case "text":
-                        ((Widget.TextView)view).Text = value.StartsWith("@string/") ? Package.GetString(Package.ResourceId("String", value.Substring(8))) : value;
+                        ((Widget.TextView)view).Text = Package.GetString(Package.ResourceId("String", value.Substring(8)));
                         break;
                     case "visibility":
                         view.Visibility = Enum.Parse<ViewStates>(value, true);
@@ -274,7 +273,6 @@ namespace Android.Widget
 
     public enum ToastLength
     {
-        Short = 0,
         Long = 1
     }
 

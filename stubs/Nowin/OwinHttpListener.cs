@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -20,8 +19,7 @@ namespace Nowin
         {
             this.app = app;
 
-            var host = address.AddressFamily == AddressFamily.InterNetworkV6 ? "[" + address + "]" : address.ToString();
-            listener.Prefixes.Add("http://" + host + ":" + port + "/");
+            listener.Prefixes.Add("http://" + address + ":" + port + "/");
             // HttpListener matches requests by their Host header, and clients of a loopback server
             // also call it "localhost".
             if (IPAddress.IsLoopback(address))
@@ -68,13 +66,11 @@ namespace Nowin
 
             var environment = new Dictionary<string, object>(StringComparer.Ordinal)
             {
-                ["owin.Version"] = "1.0",
                 ["owin.RequestMethod"] = request.HttpMethod,
                 ["owin.RequestScheme"] = request.Url.Scheme,
                 ["owin.RequestPathBase"] = string.Empty,
                 ["owin.RequestPath"] = Uri.UnescapeDataString(request.Url.AbsolutePath),
                 ["owin.RequestQueryString"] = request.Url.Query.TrimStart('?'),
-                ["owin.RequestProtocol"] = "HTTP/" + request.ProtocolVersion,
                 ["owin.RequestHeaders"] = requestHeaders,
                 ["owin.RequestBody"] = request.InputStream,
                 ["owin.ResponseHeaders"] = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase),

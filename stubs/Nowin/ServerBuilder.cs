@@ -9,8 +9,8 @@ namespace Nowin
 {
     public class ServerBuilder
     {
-        private IPAddress address = IPAddress.Loopback;
-        private int port = 80;
+        private IPAddress address;
+        private int port;
         private Func<IDictionary<string, object>, Task> app;
 
         public static ServerBuilder New() => new ServerBuilder();

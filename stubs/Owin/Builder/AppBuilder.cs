@@ -18,7 +18,7 @@ namespace Microsoft.Owin.Builder
             switch (middleware)
             {
                 case Type type when typeof(OwinMiddleware).IsAssignableFrom(type):
-                    middlewares.Add((type, args ?? new object[0]));
+                    middlewares.Add((type, args));
                     return this;
                 case Func<IOwinContext, Func<Task>, Task> handler:
                     middlewares.Add((typeof(HandlerMiddleware), new object[] { handler }));

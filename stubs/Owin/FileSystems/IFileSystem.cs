@@ -1,7 +1,5 @@
 // Stands in for Microsoft.Owin.FileSystems' IFileSystem and IFileInfo, which the static-file
 // middleware reads files through.
-using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace Microsoft.Owin.FileSystems
@@ -9,20 +7,10 @@ namespace Microsoft.Owin.FileSystems
     public interface IFileSystem
     {
         bool TryGetFileInfo(string subpath, out IFileInfo fileInfo);
-
-        bool TryGetDirectoryContents(string subpath, out IEnumerable<IFileInfo> contents);
     }
 
     public interface IFileInfo
     {
-        long Length { get; }
-
-        string PhysicalPath { get; }
-
-        string Name { get; }
-
-        DateTime LastModified { get; }
-
         bool IsDirectory { get; }
 
         Stream CreateReadStream();

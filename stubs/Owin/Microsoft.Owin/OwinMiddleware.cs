@@ -10,7 +10,7 @@ namespace Microsoft.Owin
             Next = next;
         }
 
-        protected OwinMiddleware Next { get; set; }
+        protected OwinMiddleware Next { get; }
 
         public abstract Task Invoke(IOwinContext context);
     }

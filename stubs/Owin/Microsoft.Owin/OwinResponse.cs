@@ -29,15 +29,11 @@ namespace Microsoft.Owin
 
         public string ContentType
         {
-            get => Headers.GetValues("Content-Type")?[0];
             set => Headers.Set("Content-Type", value);
         }
 
         public long? ContentLength
         {
-            get => long.TryParse(Headers.GetValues("Content-Length")?[0], NumberStyles.None, CultureInfo.InvariantCulture, out var length)
-                ? length
-                : (long?)null;
             set => Headers.Set("Content-Length", value?.ToString(CultureInfo.InvariantCulture));
         }
 
