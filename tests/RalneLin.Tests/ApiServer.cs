@@ -91,6 +91,20 @@ namespace RalneLin.Tests
             return int.Parse(Regex.Match(await page.Content.ReadAsStringAsync(), "id=\"displayId\">(\\d+)<").Groups[1].Value);
         }
 
+        public async Task<string> NewPin()
+            => (await (await Client.PostAsync("/api/v1/pins", null)).Content.ReadAsStringAsync()).Trim('"');
+
+        /// <summary>
+        /// A display paired as the agent pairs it: a new pin, confirmed on the site, exchanged for the token.
+        /// </summary>
+        public async Task<(int DisplayId, string Token)> PairDisplay(string name, string company)
+        {
+            var pin = await NewPin();
+            var displayId = await ConfirmPin(pin, name, company);
+            var pair = await Client.PostAsync($"/api/v1/pins/{pin}/pair", new StringContent("{}", System.Text.Encoding.UTF8, "application/json"));
+            return (displayId, (await pair.Content.ReadAsStringAsync()).Trim('"'));
+        }
+
         public async Task<JObject> Describe(int displayId)
             => JObject.Parse(await Client.GetStringAsync("/displays/" + displayId));
 

@@ -59,7 +59,7 @@ namespace RalneLin.Tests.Agent
                     Assert.NotEqual("000000", service.PairCode);
                 }
 
-                var pin = (await (await fixture.Server.Client.PostAsync("/api/v1/pins", null)).Content.ReadAsStringAsync()).Trim('"');
+                var pin = await fixture.Server.NewPin();
                 await fixture.Server.ConfirmPin(pin, "Lobby", "ACME");
                 using (var service = NewPairCodeService(scope, statuses = new BlockingCollection<PairCodeStatus>()))
                 {
@@ -206,11 +206,8 @@ namespace RalneLin.Tests.Agent
 
         private async Task<int> Pair()
         {
-            var pin = (await (await fixture.Server.Client.PostAsync("/api/v1/pins", null)).Content.ReadAsStringAsync()).Trim('"');
-            var displayId = await fixture.Server.ConfirmPin(pin, "Hall", "ACME");
-            var token = await (await fixture.Server.Client.PostAsync($"/api/v1/pins/{pin}/pair",
-                new StringContent("{}", System.Text.Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
-            fixture.Settings.SetTokenApp(token.Trim('"'));
+            var (displayId, token) = await fixture.Server.PairDisplay("Hall", "ACME");
+            fixture.Settings.SetTokenApp(token);
             fixture.Settings.SetDisplay(await fixture.Get<IRalneLinApiOld>().RefreshInfo(null));
             return displayId;
         }

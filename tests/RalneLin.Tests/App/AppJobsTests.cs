@@ -44,13 +44,11 @@ namespace RalneLin.Tests.App
         /// </summary>
         private async Task Paired()
         {
-            var pin = JsonConvert.DeserializeObject<string>(await (await server.Client.PostAsync("/api/v1/pins", null)).Content.ReadAsStringAsync());
-            await server.ConfirmPin(pin, "Lobby", "Acme");
-            var pair = await server.Client.PostAsync($"/api/v1/pins/{pin}/pair", new StringContent("{\"Type\":1}", Encoding.UTF8, "application/json"));
+            var (_, token) = await server.PairDisplay("Lobby", "Acme");
             Directory.CreateDirectory(AppProcess.FilesDir(data));
             File.WriteAllText(Path.Combine(AppProcess.FilesDir(data), "settings.json"), JsonConvert.SerializeObject(new
             {
-                TokenApp = JsonConvert.DeserializeObject<string>(await pair.Content.ReadAsStringAsync()),
+                TokenApp = token,
                 CurrentDisplay = new { Name = "Lobby", Company = "Acme", GenerateLogs = true }
             }));
         }
