@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -36,6 +37,11 @@ namespace RalneLin.Tests.Agent
         /// The stand-in of the network's server that the agent's settings point at.
         /// </summary>
         public ApiServer Server { get; }
+
+        /// <summary>
+        /// What the display's player asks: the agent's server on 127.0.0.1:9090.
+        /// </summary>
+        public static HttpClient Agent { get; } = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:9090") };
 
         public void Dispose() => Server.Dispose();
 

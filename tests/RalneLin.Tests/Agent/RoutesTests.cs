@@ -21,7 +21,6 @@ namespace RalneLin.Tests.Agent
     [Collection("Agent")]
     public class RoutesTests
     {
-        private static readonly HttpClient Client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:9090") };
         private readonly AgentFixture fixture;
 
         public RoutesTests(AgentFixture fixture)
@@ -34,8 +33,8 @@ namespace RalneLin.Tests.Agent
         [Fact]
         public async Task PingAndCrossDomainAnswer()
         {
-            Assert.Equal("OK", await Client.GetStringAsync("/ping"));
-            var policy = await Client.GetAsync("/crossdomain.xml");
+            Assert.Equal("OK", await AgentFixture.Agent.GetStringAsync("/ping"));
+            var policy = await AgentFixture.Agent.GetAsync("/crossdomain.xml");
             Assert.Equal("application/xml", policy.Content.Headers.ContentType.MediaType);
             Assert.Contains("<allow-access-from domain=\"*\"", await policy.Content.ReadAsStringAsync());
         }
@@ -45,18 +44,18 @@ namespace RalneLin.Tests.Agent
         {
             fixture.Get<ReservedItemsRepository>().RemoveItem(17);
             var displayUrl = fixture.Settings.CurrentDisplay.GetDisplaysUrl(fixture.Settings);
-            var json = JObject.Parse(await Client.GetStringAsync("/17"));
+            var json = JObject.Parse(await AgentFixture.Agent.GetStringAsync("/17"));
             Assert.Equal("placeholder", (string)json["type"]);
             Assert.Equal(displayUrl, (string)json["url"]);
 
             foreach (var request in new[] { Get("/17?version=2.0"), Get("/17", ("version", "2.0")) })
             {
-                var xml = XDocument.Parse(await (await Client.SendAsync(request)).Content.ReadAsStringAsync());
+                var xml = XDocument.Parse(await (await AgentFixture.Agent.SendAsync(request)).Content.ReadAsStringAsync());
                 Assert.Equal("2.0", xml.Root.Element("Version").Value);
                 Assert.Equal("Placeholder", xml.Root.Element("Result").Element("ItemType").Value);
             }
 
-            Assert.Contains(displayUrl, await Client.GetStringAsync("/html/index.html"));
+            Assert.Contains(displayUrl, await AgentFixture.Agent.GetStringAsync("/html/index.html"));
         }
 
         [Fact]
@@ -68,15 +67,15 @@ namespace RalneLin.Tests.Agent
             fixture.Get<ReservedItemsRepository>().AddItem(print);
             var confirmUrl = $"http://localhost:9090/confirm/16?printId={print.Id:N}&Version=2.0";
 
-            var json = JObject.Parse(await Client.GetStringAsync("/16"));
+            var json = JObject.Parse(await AgentFixture.Agent.GetStringAsync("/16"));
             Assert.Equal("image", (string)json["type"]);
             Assert.Equal(fixture.Directories.PublicFiles + "/image/ad16.jpg", (string)json["source"]);
             Assert.Equal(confirmUrl, (string)json["confirmUrl"]);
 
-            var xml = XDocument.Parse(await Client.GetStringAsync("/16?version=2.0"));
+            var xml = XDocument.Parse(await AgentFixture.Agent.GetStringAsync("/16?version=2.0"));
             Assert.Equal("Advertisement", xml.Root.Element("Result").Element("ItemType").Value);
 
-            var page = await Client.GetStringAsync("/html/16");
+            var page = await AgentFixture.Agent.GetStringAsync("/html/16");
             Assert.Contains("src=\"/image/ad16.jpg\"", page);
             Assert.Contains(WebUtility.HtmlEncode(confirmUrl), page);
         }
@@ -84,8 +83,8 @@ namespace RalneLin.Tests.Agent
         [Fact]
         public async Task ConfirmTakesOnlyAPrintId()
         {
-            Assert.Equal("OK", await Client.GetStringAsync($"/confirm/15?printId={Guid.NewGuid():N}"));
-            var bad = await Client.GetAsync("/confirm/15?printId=xyz");
+            Assert.Equal("OK", await AgentFixture.Agent.GetStringAsync($"/confirm/15?printId={Guid.NewGuid():N}"));
+            var bad = await AgentFixture.Agent.GetAsync("/confirm/15?printId=xyz");
             Assert.Equal(HttpStatusCode.BadRequest, bad.StatusCode);
             Assert.Equal("Could not parse print id: xyz", await bad.Content.ReadAsStringAsync());
         }
@@ -93,9 +92,9 @@ namespace RalneLin.Tests.Agent
         [Fact]
         public async Task OemNeedsATokenAndAPairedDisplay()
         {
-            var blank = await Client.PostAsync("/oem", new FormUrlEncodedContent(new Dictionary<string, string> { ["token"] = "" }));
+            var blank = await AgentFixture.Agent.PostAsync("/oem", new FormUrlEncodedContent(new Dictionary<string, string> { ["token"] = "" }));
             Assert.Equal(HttpStatusCode.BadRequest, blank.StatusCode);
-            var unpaired = await Client.PostAsync("/oem", new FormUrlEncodedContent(new Dictionary<string, string> { ["token"] = "oem-1" }));
+            var unpaired = await AgentFixture.Agent.PostAsync("/oem", new FormUrlEncodedContent(new Dictionary<string, string> { ["token"] = "oem-1" }));
             Assert.Equal(HttpStatusCode.PreconditionFailed, unpaired.StatusCode);
             Assert.Equal("Display not configured", await unpaired.Content.ReadAsStringAsync());
         }
@@ -103,7 +102,7 @@ namespace RalneLin.Tests.Agent
         [Fact]
         public async Task SendZipsTheLogs()
         {
-            Assert.Equal("OK", await Client.GetStringAsync("/send"));
+            Assert.Equal("OK", await AgentFixture.Agent.GetStringAsync("/send"));
             var sent = ((TestLogSender)fixture.Get<LogSenderService>()).Sent;
             Assert.Equal(fixture.Directories.Logs, sent.DirectoryName);
             Assert.True(sent.Exists && sent.Extension == ".zip");
@@ -114,10 +113,10 @@ namespace RalneLin.Tests.Agent
         {
             Directory.CreateDirectory(fixture.Directories.Images);
             File.WriteAllBytes(Path.Combine(fixture.Directories.Images, "pic.png"), new byte[] { 1, 2, 3 });
-            var response = await Client.GetAsync("/image/pic.png");
+            var response = await AgentFixture.Agent.GetAsync("/image/pic.png");
             Assert.Equal("image/png", response.Content.Headers.ContentType.MediaType);
             Assert.Equal(new byte[] { 1, 2, 3 }, await response.Content.ReadAsByteArrayAsync());
-            Assert.Equal(HttpStatusCode.NotFound, (await Client.GetAsync("/image/none.png")).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await AgentFixture.Agent.GetAsync("/image/none.png")).StatusCode);
         }
 
         [Fact]

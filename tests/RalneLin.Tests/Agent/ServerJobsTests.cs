@@ -27,7 +27,6 @@ namespace RalneLin.Tests.Agent
     [Collection("Agent")]
     public class ServerJobsTests
     {
-        private static readonly HttpClient Agent = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:9090") };
         private readonly AgentFixture fixture;
 
         public ServerJobsTests(AgentFixture fixture)
@@ -103,7 +102,7 @@ namespace RalneLin.Tests.Agent
             var print = repository.TryGetItemByDuration(15).Value;
             Assert.Equal("image/ad15.jpg", print.FileName);
 
-            Assert.Equal("OK", await Agent.GetStringAsync($"/confirm/15?printId={print.Id:N}"));
+            Assert.Equal("OK", await AgentFixture.Agent.GetStringAsync($"/confirm/15?printId={print.Id:N}"));
             await AgentFixture.WaitFor(() => repository.TryGetItemByDuration(15).Match(p => p.Id != print.Id, () => true));
             var prints = (JArray)(await fixture.Server.Describe(displayId))["Prints"];
             Assert.NotNull(prints.Single(p => (Guid)p["Id"] == print.Id)["PlayedAt"]?.ToObject<DateTime?>());
@@ -177,7 +176,7 @@ namespace RalneLin.Tests.Agent
         public async Task OemLinksThePairedDisplay()
         {
             await Pair();
-            var response = await Agent.PostAsync("/oem", new FormUrlEncodedContent(new Dictionary<string, string> { ["token"] = "oem-7" }));
+            var response = await AgentFixture.Agent.PostAsync("/oem", new FormUrlEncodedContent(new Dictionary<string, string> { ["token"] = "oem-7" }));
             Assert.Equal(HttpStatusCode.NoContent, response.StatusCode);
             var links = JArray.Parse(await fixture.Server.Client.GetStringAsync($"/api/agent/{fixture.Settings.TokenApp}/oem"));
             Assert.Contains("oem-7", links.Values<string>());
@@ -213,7 +212,7 @@ namespace RalneLin.Tests.Agent
         }
 
         private static async Task<JObject> GetItem(short duration)
-            => JObject.Parse(await Agent.GetStringAsync("/" + duration));
+            => JObject.Parse(await AgentFixture.Agent.GetStringAsync("/" + duration));
 
         private static PairCodeStatus Next(BlockingCollection<PairCodeStatus> statuses)
         {
