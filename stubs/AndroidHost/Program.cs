@@ -107,7 +107,8 @@ for (string line; (line = Console.ReadLine()) != null;)
                 Device.Run(application.OnLowMemory);
                 break;
             case "trim":
-                Device.Run(() => application.OnTrimMemory(Enum.Parse<TrimMemory>(argument, true)));
+                var level = Enum.Parse<TrimMemory>(argument, true);
+                Device.Run(() => application.OnTrimMemory(level));
                 break;
             case "crash":
                 Device.Post(() => throw new InvalidOperationException("crash (from the launcher)"));
