@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System;
 using System.Threading.Tasks;
-using RalneLin.Agent.Core;
 
 namespace RalneLin.Agent.Core.Infrastructure
 {
