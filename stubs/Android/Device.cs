@@ -37,6 +37,11 @@ namespace Android.Host
         internal static bool OnMainThread => Thread.CurrentThread == mainThread;
 
         /// <summary>
+        /// The device's data root that the app's package was loaded with.
+        /// </summary>
+        public static string DataRoot => Package.Root;
+
+        /// <summary>
         /// Queues the action on the main thread; an exception it throws is unhandled, as a fault
         /// of the app is: AndroidEnvironment.UnhandledExceptionRaiser, then the process ends.
         /// </summary>

@@ -30,6 +30,7 @@ namespace Android.Host
 
         internal static Assembly Assembly { get; private set; }
         internal static string Name { get; private set; }
+        internal static string Root { get; private set; }
         internal static string DataDir { get; private set; }
         internal static string ExternalDir { get; private set; }
         static string GrantsFile { get; set; }
@@ -46,7 +47,7 @@ namespace Android.Host
             var args = Environment.GetCommandLineArgs();
             var at = Array.IndexOf(args, "--data");
             var root = at >= 0 && at + 1 < args.Length ? args[at + 1] : Environment.GetEnvironmentVariable("ANDROID_DATA_ROOT");
-            root = Path.GetFullPath(string.IsNullOrEmpty(root) ? Path.Combine(Path.GetTempPath(), "android-data") : root);
+            root = Root = Path.GetFullPath(string.IsNullOrEmpty(root) ? Path.Combine(Path.GetTempPath(), "android-data") : root);
             DataDir = Path.Combine(root, "data", "data", Name);
             ExternalDir = Path.Combine(root, "storage", "emulated", "0", "Android", "data", Name);
             GrantsFile = Path.Combine(root, "data", "system", Name + ".permissions");

@@ -67,7 +67,6 @@ Device.Exit = code =>
 var application = Device.Launch(typeof(MainApplication).Assembly);
 Console.WriteLine($"Process: {application.PackageName} started (pid {Environment.ProcessId})");
 AndroidBrowserBridge bridge = null;
-var root = args.SkipWhile(a => a != "--data").Skip(1).FirstOrDefault() ?? Environment.GetEnvironmentVariable("ANDROID_DATA_ROOT") ?? Path.Combine(Path.GetTempPath(), "android-data");
 
 for (string line; (line = Console.ReadLine()) != null;)
 {
@@ -159,7 +158,7 @@ string Describe(string id, View view)
 
 string Save(string id, byte[] bytes)
 {
-    var path = Path.Combine(root, id + ".png");
+    var path = Path.Combine(Device.DataRoot, id + ".png");
     File.WriteAllBytes(path, bytes);
     return "image " + path;
 }
