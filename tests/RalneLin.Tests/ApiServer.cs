@@ -32,7 +32,7 @@ namespace RalneLin.Tests
 
         public HttpClient Client { get; }
 
-        public static string RepositoryRoot
+        private static string RepositoryRoot
         {
             get
             {
@@ -45,13 +45,17 @@ namespace RalneLin.Tests
             }
         }
 
+        /// <summary>
+        /// The built assembly of a project under stubs/, in the configuration that these tests run in.
+        /// </summary>
+        public static string StubAssembly(string project)
+            => Path.Combine(RepositoryRoot, "stubs", project, "bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0", project + ".dll");
+
         public static ApiServer Start()
         {
-            var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
-            var dll = Path.Combine(RepositoryRoot, "stubs", "RalneLinApi", "bin", configuration, "net10.0", "RalneLinApi.dll");
             var content = Directory.CreateTempSubdirectory("ralnelin-content-").FullName;
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-            foreach (var argument in new[] { dll, "--urls", "http://127.0.0.1:0", "--content", content })
+            foreach (var argument in new[] { StubAssembly("RalneLinApi"), "--urls", "http://127.0.0.1:0", "--content", content })
             {
                 start.ArgumentList.Add(argument);
             }

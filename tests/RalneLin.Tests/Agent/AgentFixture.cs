@@ -53,14 +53,8 @@ namespace RalneLin.Tests.Agent
 
         public ApplicationSettings Settings => Get<ApplicationSettings>();
 
-        public static async Task WaitFor(Func<bool> condition, int seconds = 10)
-        {
-            for (var i = 0; i < seconds * 10 && !condition(); i++)
-            {
-                await Task.Delay(100);
-            }
-            Assert.True(condition());
-        }
+        public static Task WaitFor(Func<bool> condition, int seconds = 10)
+            => App.AppProcess.Until(() => Task.FromResult(condition()), seconds);
     }
 
     [CollectionDefinition("Agent")]

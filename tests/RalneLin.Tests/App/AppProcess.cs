@@ -25,12 +25,11 @@ namespace RalneLin.Tests.App
 
         public AppProcess(string data, string serverUrl)
         {
-            var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
             var start = new ProcessStartInfo("dotnet")
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
             };
-            foreach (var argument in new[] { Path.Combine(ApiServer.RepositoryRoot, "stubs", "AndroidHost", "bin", configuration, "net10.0", "AndroidHost.dll"), "--data", data })
+            foreach (var argument in new[] { ApiServer.StubAssembly("AndroidHost"), "--data", data })
             {
                 start.ArgumentList.Add(argument);
             }
