@@ -20,9 +20,10 @@ namespace RalneLin.Common
         /// <param name="date">The date.</param>
         public static long ToUnixTimestamp(this DateTime date)
         {
-            // DateTime Kind is ignored, so a local time counts as if it were UTC; integer division
-            // drops partial seconds toward zero.
-            var unixTimestamp = (date.Ticks - new DateTime(1970, 1, 1).Ticks) / TimeSpan.TicksPerSecond;
+            // A local time is converted to UTC first, an unspecified one counts as UTC; integer
+            // division drops partial seconds toward zero.
+            var utc = date.Kind == DateTimeKind.Local ? date.ToUniversalTime() : date;
+            var unixTimestamp = (utc.Ticks - new DateTime(1970, 1, 1).Ticks) / TimeSpan.TicksPerSecond;
             return unixTimestamp;
         }
 
@@ -32,9 +33,8 @@ namespace RalneLin.Common
         /// <param name="date">The date.</param>
         public static long ToUnixSecondsTimestamp(this DateTimeOffset date)
         {
-            // Ticks here are local clock ticks, so the offset is ignored rather than converted to
-            // UTC first.
-            return (date.Ticks - _unixEpoch.Ticks)/TimeSpan.TicksPerSecond;
+            // UTC ticks, so the offset is taken into account.
+            return (date.UtcTicks - _unixEpoch.UtcTicks)/TimeSpan.TicksPerSecond;
         }
 
         /// <summary>

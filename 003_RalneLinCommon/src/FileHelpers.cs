@@ -94,6 +94,7 @@ namespace RalneLin.Common
             using (var gr = System.DrawingCore.Graphics.FromImage(newImage)) {
                 gr.DrawImage(image, 0, 0, newWidth, newHeight);
             }
+            image.Dispose();
             return newImage;
         }
     }

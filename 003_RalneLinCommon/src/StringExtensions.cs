@@ -12,9 +12,9 @@ namespace RalneLin.Common
 
         public static string UnescapeJson(this string value)
         {
-            // Repeats until no backslash remains, undoing multiple levels of escaping; a lone
-            // backslash that Unescape cannot remove makes this throw or never end.
-            while (value.Contains(@"\"))
+            // Repeats while an escaped quote remains, undoing multiple levels of escaping; an
+            // escaped backslash of the innermost level, such as one in a file path, stays.
+            while (value.Contains(@"\"""))
             {
                 value = System.Text.RegularExpressions.Regex.Unescape(value);
 

@@ -45,6 +45,7 @@ namespace RalneLin.Tests.Common
         {
             Assert.Equal(1577836800L, new DateTime(2020, 1, 1, 0, 0, 0, 999).ToUnixTimestamp());
             Assert.Equal(1577836800L, new DateTimeOffset(2020, 1, 1, 0, 0, 0, TimeSpan.Zero).ToUnixSecondsTimestamp());
+            Assert.Equal(1577836800L, new DateTimeOffset(2020, 1, 1, 2, 0, 0, TimeSpan.FromHours(2)).ToUnixSecondsTimestamp());
 
             var start = new DateTime(2020, 1, 1);
             Assert.Equal(new[] { start, start.AddHours(1), start.AddHours(2) },
@@ -69,6 +70,7 @@ namespace RalneLin.Tests.Common
 
             Assert.Equal("{\"a\":{\"b\":1}}", "{\\\"a\\\":\\\"{\\\\\\\"b\\\\\\\":1}\\\"}".UnescapeJson());
             Assert.Equal("plain", "plain".UnescapeJson());
+            Assert.Equal(@"{""path"":""C:\\dir""}", @"{\""path\"":\""C:\\\\dir\""}".UnescapeJson());
         }
     }
 }
