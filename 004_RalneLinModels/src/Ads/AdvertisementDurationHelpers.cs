@@ -25,9 +25,8 @@ namespace RalneLin.Models.Ads
         }
 
         /// <summary>
-        /// The inverse of ToSeconds. Inputs other than 15 and 10 are cast straight to the enum, so
-        /// 30 becomes value 30, not ThirtySeconds (1). An input above 255 wraps when cast to byte,
-        /// so 256 becomes FifteenSeconds.
+        /// The inverse of ToSeconds. Inputs other than 15, 10 and 30 are cast straight to the enum.
+        /// An input above 255 wraps when cast to byte, so 256 becomes FifteenSeconds.
         /// </summary>
         public static AdvertisementDuration FromSeconds(int duration)
         {
@@ -36,6 +35,9 @@ namespace RalneLin.Models.Ads
 
             else if (duration == 10)
                 return AdvertisementDuration.TenSeconds;
+
+            else if (duration == 30)
+                return AdvertisementDuration.ThirtySeconds;
 
             else
                 return (AdvertisementDuration)((byte)duration);

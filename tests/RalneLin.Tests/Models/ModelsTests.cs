@@ -17,7 +17,7 @@ namespace RalneLin.Tests.Models
             Assert.Equal("Screen revenue", new TransactionModel { Message = TransactionMessages.ScreenRevenue, Description = "free" }.Description);
             Assert.Equal("free", new TransactionModel { Description = "free" }.Description);
             Assert.Equal("Money added", new MetaTransactionModel { MetaTransactionMessage = MetaTransactionMessage.MoneyAdded }.Message);
-            Assert.Equal("The bank approved the payment", new MetaTransactionModel { MetaTransactionMessage = MetaTransactionMessage.BankRejectPayment }.Message);
+            Assert.Equal("The bank rejected the payment", new MetaTransactionModel { MetaTransactionMessage = MetaTransactionMessage.BankRejectPayment }.Message);
             Assert.Equal("Child abuse", new PaymentRequest { AccusationType = AccusationType.ChildAbuse }.Accusation);
 
             // The resources behind the kept Designer.cs classes.
@@ -43,6 +43,7 @@ namespace RalneLin.Tests.Models
         {
             Assert.Equal(AdvertisementDuration.FifteenSeconds, AdvertisementDurationHelpers.FromSeconds(15));
             Assert.Equal(AdvertisementDuration.TenSeconds, AdvertisementDurationHelpers.FromSeconds(10));
+            Assert.Equal(AdvertisementDuration.ThirtySeconds, AdvertisementDurationHelpers.FromSeconds(30));
             Assert.Equal((short)20, AdvertisementDurationHelpers.FromSeconds(20).ToSeconds());
         }
     }

@@ -57,11 +57,7 @@ namespace RalneLin.Models.Admin.Finances
         [Display(Name = "CancelCreditsByUser", ResourceType = typeof(RalneLin.Models.Globalization.Finances.MetaTransactionMessage))]
         CancelCreditsByUser = 15,
 
-        /// <summary>
-        /// BankRejectPayment uses the BankApprovedPayment resource key, so it shows the same text
-        /// as BankApprovedPayment.
-        /// </summary>
-        [Display(Name = "BankApprovedPayment", ResourceType = typeof(RalneLin.Models.Globalization.Finances.MetaTransactionMessage))]
+        [Display(Name = "BankRejectPayment", ResourceType = typeof(RalneLin.Models.Globalization.Finances.MetaTransactionMessage))]
         BankRejectPayment = 16
     }
 }
