@@ -24,10 +24,14 @@ namespace RalneLin.Agent.Core.Infrastructure
 
         private readonly string RalneLinRootUrl;
         /// <summary>
-        /// Static, so the one-at-a-time rule holds across every instance. It is a plain flag
-        /// checked after a yield, with no lock, so two callers can both pass the check.
+        /// Static, so the one-at-a-time rule holds across every instance. It is checked and set
+        /// under the DownloadQueue lock, so two callers cannot both pass the check.
         /// </summary>
         private static bool isDownloading;
+        /// <summary>
+        /// How long a failed ad waits before it goes back to the queue.
+        /// </summary>
+        private static readonly TimeSpan RetryDelay = TimeSpan.FromMinutes(1);
         /// <summary>
         /// Starts at 20 so the first call wraps it to 0. It cycles 0..19 and only shows up in the
         /// log.
@@ -190,8 +194,8 @@ namespace RalneLin.Agent.Core.Infrastructure
         }
 
         /// <summary>
-        /// Drains the queue by calling itself after each file. A failed ad is requeued at the back,
-        /// so a file that always fails is retried forever.
+        /// Drains the queue by calling itself after each file. A failed ad is requeued at the back
+        /// after RetryDelay, so a file that always fails is retried once a delay.
         /// </summary>
         public async Task DownloadNext()
         {
@@ -199,12 +203,16 @@ namespace RalneLin.Agent.Core.Infrastructure
             // any network work starts.
             await Task.Yield();
 
-            if (isDownloading) return;
+            AdvertisementAgentViewModel ad;
+            lock (DownloadQueue)
+            {
+                if (isDownloading) return;
 
-            var ad = GetNextInQueue();
+                ad = GetNextInQueue();
+                isDownloading = ad != null;
+            }
             if (ad != null)
             {
-                isDownloading = true;
                 FileInfo destination = null;
                 try
                 {
@@ -219,13 +227,13 @@ namespace RalneLin.Agent.Core.Infrastructure
                 }
                 catch (DirectoryNotFoundException)
                 {
-                    // A missing folder is created, but this ad is not requeued. It is downloaded
-                    // again only if it is queued afresh. If the path lookup itself threw,
-                    // destination is still null here.
+                    // A missing folder is created, and this ad is requeued to be downloaded into it.
+                    // If the path lookup itself threw, destination is still null here.
                     if (!destination.Directory.Exists)
                     {
                         destination.Directory.Create();
                     }
+                    QueueDownload(ad);
                 }
                 catch (Exception e)
                 {
@@ -237,8 +245,9 @@ namespace RalneLin.Agent.Core.Infrastructure
                     {
                         _logger.LogError(2, e, "Failed to download the advertisement's file {File} to {Destination}", ad.FileUri, destination?.Name);
                     }
-                    // Every other failure, HTTP or not, puts the ad back at the end of the queue.
-                    QueueDownload(ad);
+                    // Every other failure, HTTP or not, puts the ad back at the end of the queue
+                    // after RetryDelay, and downloads it then.
+                    _ = Task.Delay(RetryDelay).ContinueWith(t => AddAdToDownloadQueueIfNew(ad));
                 }
                 finally
                 {
@@ -256,12 +265,8 @@ namespace RalneLin.Agent.Core.Infrastructure
             FileInfo tempFile = appDir.GetTempDir().GetFile(destination.Name);
 
             // ResponseHeadersRead streams the body instead of buffering the whole file in memory.
-            HttpResponseMessage response = await httpClient.GetAsync(ad.FileUri, HttpCompletionOption.ResponseHeadersRead);
+            using HttpResponseMessage response = await httpClient.GetAsync(ad.FileUri, HttpCompletionOption.ResponseHeadersRead);
             response.EnsureSuccessStatusCode();
-
-            // The old file is removed as soon as the server answers with success. If verification
-            // then fails, the ad has no local file.
-            destination.Delete();
 
             long? fileLength;
             using (var write = tempFile.Open(FileMode.Create, FileAccess.Write, FileShare.None))

@@ -35,6 +35,10 @@ namespace RalneLin.Agent.Core.Infrastructure
         private readonly BlockingCollection<IDownloadItem> downloadQueue = new BlockingCollection<IDownloadItem>(new ConcurrentQueue<IDownloadItem>());
         private readonly HttpClient httpClient;
         private readonly Uri RalneLinRootUrl;
+        /// <summary>
+        /// How long a failed item waits before it goes back to the queue.
+        /// </summary>
+        private static readonly TimeSpan RetryDelay = TimeSpan.FromMinutes(1);
 
         private bool disposed;
         private Uri currentDownload;
@@ -148,21 +152,22 @@ namespace RalneLin.Agent.Core.Infrastructure
                     try
                     {
                         // Blocking is acceptable because this is the dedicated worker thread, so
-                        // downloads run strictly one at a time.
-                        DoDownload(item).Wait();
+                        // downloads run strictly one at a time. GetResult throws the download's own
+                        // exception, so a network error reaches its handler below.
+                        DoDownload(item).GetAwaiter().GetResult();
                         logger.LogInformation("Downloaded successful");
                     }
                     catch (HttpRequestException ex)
                     {
                         logger.LogWarning(0, ex, "Network error downloading item");
-                        // A failed item goes back to the tail of the queue and is retried with no
-                        // delay or attempt limit.
-                        downloadQueue.TryAdd(item);
+                        // A failed item goes back to the tail of the queue after RetryDelay, with no
+                        // attempt limit.
+                        RequeueLater(item);
                     }
                     catch (Exception ex)
                     {
                         logger.LogError(0, ex, "Error downloading item");
-                        downloadQueue.TryAdd(item);
+                        RequeueLater(item);
                     }
                     finally
                     {
@@ -173,6 +178,23 @@ namespace RalneLin.Agent.Core.Infrastructure
             }
             logger.LogInformation("ProcessQueue ended");
         }
+
+        /// <summary>
+        /// Puts a failed item back in the queue once RetryDelay has passed, so the worker goes on
+        /// with the others meanwhile. A manager that Dispose has completed or disposed by then
+        /// takes no more items, and the item is dropped.
+        /// </summary>
+        private void RequeueLater(IDownloadItem item) =>
+            Task.Delay(RetryDelay).ContinueWith(_ =>
+            {
+                try
+                {
+                    AddItemToQueue(item);
+                }
+                catch (InvalidOperationException)
+                {
+                }
+            });
 
         private bool TryGetNextItem(out IDownloadItem item)
         {
@@ -304,8 +326,9 @@ namespace RalneLin.Agent.Core.Infrastructure
             public object State { get; }
 
             /// <summary>
-            /// Equality ignores Url and State, so items with the same file name, path and type
-            /// count as the same download even when they come from different URLs.
+            /// Equality, and so the hash code, ignores Url and State, so items with the same file
+            /// name, path and type count as the same download even when they come from different
+            /// URLs.
             /// </summary>
             public override bool Equals(object obj)
             {
@@ -325,11 +348,9 @@ namespace RalneLin.Agent.Core.Infrastructure
             public override int GetHashCode()
             {
                 var hashCode = 1808816519;
-                hashCode = hashCode * -1521134295 + EqualityComparer<Uri>.Default.GetHashCode(Url);
                 hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(FileName);
                 hashCode = hashCode * -1521134295 + Path.GetHashCode();
                 hashCode = hashCode * -1521134295 + Type.GetHashCode();
-                hashCode = hashCode * -1521134295 + EqualityComparer<object>.Default.GetHashCode(State);
                 return hashCode;
             }
         }

@@ -129,14 +129,26 @@ namespace RalneLin.Agent.Core.Infrastructure
         {
             Task.Factory.StartNew(async () =>
             {
-                if (!(await IsServerRunning()))
+                // A stop or restart from elsewhere while this ping is in flight cancels this
+                // check's source, so its failed ping triggers no second restart.
+                var cts = _cts;
+                try
                 {
-                    InvokeOnServerNotResponding();
+                    if (!(await IsServerRunning()) && !cts.IsCancellationRequested)
+                    {
+                        InvokeOnServerNotResponding();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // A restart whose start throws, e.g. while the port is still in use, is tried
+                    // again at the next check.
+                    _logger.LogError(8, ex, "Restarting the server failed");
                 }
 
                 // After a restart, _cts has already been replaced by StartServer, so this reads
-                // the new source and re-arms the timer.
-                if (_cts.IsCancellationRequested == false)
+                // the new source and re-arms the timer. After Dispose there is no source.
+                if (_cts?.IsCancellationRequested == false)
                 {
                     _checkerTimer.Start();
                 }
@@ -184,7 +196,7 @@ namespace RalneLin.Agent.Core.Infrastructure
         {
             _logger.LogInformation("Stopping server");
             // Cancelling first stops a running check from re-arming the timer and aborts its ping.
-            _cts.Cancel();
+            _cts?.Cancel();
             _checkerTimer.Stop();
             _server?.Dispose();
             _startup = null;
@@ -216,6 +228,8 @@ namespace RalneLin.Agent.Core.Infrastructure
             StopServer();
             _checkerTimer.Dispose();
             _cts?.Dispose();
+            // Disposed and dropped, so a second Dispose or a StopServer after it has none to cancel.
+            _cts = null;
             GC.SuppressFinalize(this);
         }
     }

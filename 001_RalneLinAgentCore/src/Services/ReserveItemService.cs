@@ -114,7 +114,7 @@ namespace RalneLin.Agent.Core.Services
             }
 
             logger.LogInformation(
-                $"Starting reserve new print, token: {settings.TokenApp}, duration: {duration}, lastPrintId: {lastPrintId}");
+                $"Starting reserve new print, duration: {duration}, lastPrintId: {lastPrintId}");
             // get ad and print from server
             var ad = await api.GetNextAdvertisement(settings.TokenApp, duration, lastPrintId);
 

@@ -36,7 +36,7 @@ namespace RalneLin.Agent.Core.Tasks
             ApplicationDirectories appDirectories,
             IServiceProvider services,
             IAdFileManager adFileManager)
-            : base(logger, "PingTask")
+            : base(logger, "CheckAdvertisementFileTask")
         {
             _api = api;
             this._settings = _settings;

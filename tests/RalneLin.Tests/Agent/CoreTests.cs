@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -100,6 +103,30 @@ namespace RalneLin.Tests.Agent
                 manager.CreateDownloadItem(new Uri("http://h/x.bin"), FileType.Other, FilePath.Advertisements)).GetSuccessOrThrow());
             Assert.Throws<ArgumentException>(() => manager.QueueItem(
                 manager.CreateDownloadItem(new Uri("http://h/x.jpg"), FileType.Image, FilePath.Displays)).GetSuccessOrThrow());
+        }
+
+        [Fact]
+        public async Task AFailedDownloadIsTriedAgainOnlyAfterADelay()
+        {
+            var handler = new NotFoundHandler();
+            using (var manager = new DownloadManager(fixture.Directories, NullLogger<DownloadManager>.Instance, new HttpClient(handler),
+                                                     fixture.Settings, fixture.Get<IMessageDispatcher>()))
+            {
+                manager.QueueItem(manager.CreateDownloadItem(new Uri("/files/none.png", UriKind.Relative), FileType.Image, FilePath.Placeholders));
+                await Task.Delay(2000);
+                Assert.Equal(1, handler.Requests);
+            }
+        }
+
+        private class NotFoundHandler : HttpMessageHandler
+        {
+            public int Requests;
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                Interlocked.Increment(ref Requests);
+                return Task.FromResult(new HttpResponseMessage(HttpStatusCode.NotFound));
+            }
         }
 
         [Fact]

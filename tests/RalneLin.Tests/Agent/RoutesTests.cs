@@ -56,6 +56,9 @@ namespace RalneLin.Tests.Agent
             }
 
             Assert.Contains(displayUrl, await AgentFixture.Agent.GetStringAsync("/html/index.html"));
+
+            // A version lower than every configured one is not this API's to answer.
+            Assert.Equal(HttpStatusCode.NotFound, (await AgentFixture.Agent.GetAsync("/17?version=0.5")).StatusCode);
         }
 
         [Fact]
@@ -78,6 +81,11 @@ namespace RalneLin.Tests.Agent
             var page = await AgentFixture.Agent.GetStringAsync("/html/16");
             Assert.Contains("src=\"/image/ad16.jpg\"", page);
             Assert.Contains(WebUtility.HtmlEncode(confirmUrl), page);
+
+            // JSON is sent as UTF-8, so a name with accents comes through whole.
+            File.WriteAllText(Path.Combine(fixture.Directories.Images, "café.jpg"), "jpg");
+            fixture.Get<ReservedItemsRepository>().AddItem(new ReservedPrint { Id = Guid.NewGuid(), Duration = 19, FileName = "image/café.jpg", Type = FileType.Image });
+            Assert.EndsWith("/image/café.jpg", (string)JObject.Parse(await AgentFixture.Agent.GetStringAsync("/19"))["source"]);
         }
 
         [Fact]

@@ -106,6 +106,15 @@ namespace RalneLin.Tests.Agent
             await AgentFixture.WaitFor(() => repository.TryGetItemByDuration(15).Match(p => p.Id != print.Id, () => true));
             var prints = (JArray)(await fixture.Server.Describe(displayId))["Prints"];
             Assert.NotNull(prints.Single(p => (Guid)p["Id"] == print.Id)["PlayedAt"]?.ToObject<DateTime?>());
+
+            // The display's token is a secret: it is not written to the logs.
+            foreach (var log in Directory.GetFiles(fixture.Directories.Logs, "*.log"))
+            {
+                using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    Assert.DoesNotContain(fixture.Settings.TokenApp, reader.ReadToEnd());
+                }
+            }
         }
 
         [Fact]
@@ -115,6 +124,8 @@ namespace RalneLin.Tests.Agent
             var manager = fixture.Get<IAdFileManager>();
             fixture.Server.AddFile("ads", 45, "checked.png", new byte[] { 1, 2, 3, 4 });
             var uri = new Uri(fixture.Server.Url + "/files/ads/45/checked.png");
+            // The first file of a type also makes its folder.
+            if (Directory.Exists(fixture.Directories.Videos)) Directory.Delete(fixture.Directories.Videos, true);
 
             await manager.AddAdToDownloadQueueIfNew(new AdvertisementAgentViewModel { FileUri = uri, Checksum = "0123456789ABCDEF0123456789ABCDEF" });
             Assert.False(File.Exists(Path.Combine(fixture.Directories.Images, "checked.png")));
@@ -125,6 +136,10 @@ namespace RalneLin.Tests.Agent
             // No checksum and no length: accepted as it came.
             await manager.AddAdToDownloadQueueIfNew(new AdvertisementAgentViewModel { FileUri = new Uri("http://127.0.0.1:9090/ping") });
             Assert.Equal("OK", File.ReadAllText(Path.Combine(fixture.Directories.Images, "ping")));
+
+            // A file the server does not have is tried again later, not at once without end.
+            Assert.True(manager.AddAdToDownloadQueueIfNew(new AdvertisementAgentViewModel { FileUri = new Uri(fixture.Server.Url + "/files/ads/45/none.png") })
+                .Wait(TimeSpan.FromSeconds(10)));
         }
 
         [Fact]

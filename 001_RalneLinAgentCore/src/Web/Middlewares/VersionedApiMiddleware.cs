@@ -114,6 +114,12 @@ namespace RalneLin.Agent.Core.Web.Middlewares
 			var desiredVersionOption = GetVersionOrDefault(context);
 
 			var (version, middleware) = GetHighestMatchedVersion(context, desiredVersionOption);
+			// No configured version is as low as the one asked for: this API does not answer it.
+			if (middleware == null)
+			{
+				await Next.Invoke(context);
+				return;
+			}
 			var owinContext = new Dictionary<string, object>(context.Environment, StringComparer.Ordinal)
 			{
 				[RequestedVersionKey] = desiredVersionOption,
@@ -131,7 +137,7 @@ namespace RalneLin.Agent.Core.Web.Middlewares
 				.OrderByDescending(v => v)
 				.FirstOrDefault(v => v <= desiredVersion);
 
-			return (highestVersion, configuredVersions[highestVersion]);
+			return (highestVersion, highestVersion == null ? null : configuredVersions[highestVersion]);
 		}
 
 		private Version GetVersionOrDefault(IOwinContext context)

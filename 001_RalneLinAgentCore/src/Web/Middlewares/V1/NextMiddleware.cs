@@ -54,7 +54,7 @@ namespace RalneLin.Agent.Core.Web.Middlewares.V1
 		{
 			var json = JsonConvert.SerializeObject(value, new JsonSerializerSettings { ContractResolver = new CamelCasePropertyNamesContractResolver() });
 
-			var buffer = Encoding.ASCII.GetBytes(json);
+			var buffer = Encoding.UTF8.GetBytes(json);
 
 			await CopyToTargetAsync(targetStream, new MemoryStream(buffer));
 			await FlushTargetAsync(targetStream);
