@@ -9,7 +9,7 @@ namespace RalneLin.AndroidAgent
 {
     /// <summary>
     /// Alarm target scheduled by MainActivity; if no running process carries the package name, it
-    /// exits the current process and relaunches the agent.
+    /// relaunches the agent and exits the current process.
     /// </summary>
     [BroadcastReceiver(Enabled = true, Exported = false)]
     public class CheckAgentProcessReceiver: BroadcastReceiver
@@ -36,16 +36,16 @@ namespace RalneLin.AndroidAgent
                 }
             }
 
+            // Launched before the exit, since nothing in this process runs after it.
+            LaunchAgentApp();
             try
             {
-                // The catch only swallows exceptions that surface here; LaunchAgentApp below runs
-                // only if the exit call returns or throws.
+                // The catch only swallows exceptions that surface here.
                 Java.Lang.JavaSystem.Exit(2);
             }
             catch (System.Exception)
             {
             }
-            LaunchAgentApp();
         }
     }
 }

@@ -165,10 +165,10 @@ public class ConfigureFragment : Android.App.Fragment
     private async void LoadQrCodeImageAsync()
     {
         var drawable = await Task.Run(() => GetQrCodeDrawable());
-        // The view is looked up after the await, so this throws if the fragment lost its view
-        // meanwhile.
-        var imageView = (ImageView)FindViewById(Resource.Id.qrCode)!;
-        imageView.SetImageDrawable(drawable);
+        // The view is looked up after the await; a fragment that lost its view meanwhile shows
+        // nothing, and builds the code again when its view is created again.
+        var imageView = View?.FindViewById(Resource.Id.qrCode) as ImageView;
+        imageView?.SetImageDrawable(drawable);
     }
 
     static byte[] GetQRCodeImageBytes()

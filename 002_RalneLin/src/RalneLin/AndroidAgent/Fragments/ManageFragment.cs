@@ -94,6 +94,14 @@ public class ManageFragment : Android.App.Fragment
         onStartWatchers = null;
     }
 
+    public override void OnDestroy()
+    {
+        base.OnDestroy();
+
+        // The scope lives as long as the fragment.
+        serviceScope.Dispose();
+    }
+
     Button GetSendLogsButton()
     {
         return View!.FindViewById<Button>(Resource.Id.buttonDebug)!;
@@ -119,9 +127,12 @@ public class ManageFragment : Android.App.Fragment
     {
         this.Activity!.RunOnUiThread(() =>
         {
-            // Setting Checked raises CheckedChange, so a status update also dispatches the
-            // matching start or stop message.
-            this.GetManageAgentButton().Checked = status.IsRunning;
+            // Setting Checked raises CheckedChange, so the handler is off meanwhile: a status
+            // update dispatches no start or stop message.
+            var button = this.GetManageAgentButton();
+            button.CheckedChange -= ManageAgentButton_CheckChange;
+            button.Checked = status.IsRunning;
+            button.CheckedChange += ManageAgentButton_CheckChange;
         });
     }
 
