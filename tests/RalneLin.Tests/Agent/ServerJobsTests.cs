@@ -138,8 +138,8 @@ namespace RalneLin.Tests.Agent
             Assert.Equal("OK", File.ReadAllText(Path.Combine(fixture.Directories.Images, "ping")));
 
             // A file the server does not have is tried again later, not at once without end.
-            Assert.True(manager.AddAdToDownloadQueueIfNew(new AdvertisementAgentViewModel { FileUri = new Uri(fixture.Server.Url + "/files/ads/45/none.png") })
-                .Wait(TimeSpan.FromSeconds(10)));
+            var missing = manager.AddAdToDownloadQueueIfNew(new AdvertisementAgentViewModel { FileUri = new Uri(fixture.Server.Url + "/files/ads/45/none.png") });
+            Assert.Same(missing, await Task.WhenAny(missing, Task.Delay(TimeSpan.FromSeconds(10))));
         }
 
         [Fact]
