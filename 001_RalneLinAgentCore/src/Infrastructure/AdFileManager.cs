@@ -195,7 +195,7 @@ namespace RalneLin.Agent.Core.Infrastructure
 
         /// <summary>
         /// Drains the queue by calling itself after each file. A failed ad is requeued at the back
-        /// after RetryDelay, so a file that always fails is retried once a delay.
+        /// after RetryDelay, so a file that always fails is retried once every RetryDelay.
         /// </summary>
         public async Task DownloadNext()
         {
