@@ -110,10 +110,7 @@ namespace RalneLin.Tests.Agent
             // The display's token is a secret: it is not written to the logs.
             foreach (var log in Directory.GetFiles(fixture.Directories.Logs, "*.log"))
             {
-                using (var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                {
-                    Assert.DoesNotContain(fixture.Settings.TokenApp, reader.ReadToEnd());
-                }
+                Assert.DoesNotContain(fixture.Settings.TokenApp, File.ReadAllText(log));
             }
         }
 
