@@ -106,11 +106,11 @@ namespace RalneLin.Agent.Core.Infrastructure
 
             var adsImagePath = Path.Combine(appDir.PublicFiles, "image");
             var adsVideoPath = Path.Combine(appDir.PublicFiles, "video");
-            DirectoryInfo imageTextDirectory = new DirectoryInfo(adsImagePath);
-            FileInfo[] ImageTextFiles = { };
+            DirectoryInfo imageDirectory = new DirectoryInfo(adsImagePath);
+            FileInfo[] imageFiles = { };
             if (Directory.Exists(adsImagePath))
             {
-                ImageTextFiles = imageTextDirectory.GetFiles();
+                imageFiles = imageDirectory.GetFiles();
             }
             _logger.LogInformation("Path to ads images is: " + adsImagePath);
             _logger.LogInformation("Path to ads videos is: " + adsVideoPath);
@@ -118,24 +118,24 @@ namespace RalneLin.Agent.Core.Infrastructure
             if (toDeleteAllImageFiles)
             {
                 _logger.LogInformation("Delete all advertisementImageFiles if existing...");
-                foreach (FileInfo file in ImageTextFiles)
+                foreach (FileInfo file in imageFiles)
                 {
                     file.Delete();
                     _logger.LogInformation("Deleted adsImage file=" + file.FullName);
                 }
             }
 
-            DirectoryInfo videoTextDirectory = new DirectoryInfo(adsVideoPath);
-            FileInfo[] videoTextFiles = { };
+            DirectoryInfo videoDirectory = new DirectoryInfo(adsVideoPath);
+            FileInfo[] videoFiles = { };
             if (Directory.Exists(adsVideoPath))
             {
-                videoTextFiles = videoTextDirectory.GetFiles();
+                videoFiles = videoDirectory.GetFiles();
             }
             if (toDeleteAllVideoFiles)
             {
 
                 _logger.LogInformation("Delete all advertisementVideoFiles if existing...");
-                foreach (FileInfo file in videoTextFiles)
+                foreach (FileInfo file in videoFiles)
                 {
                     file.Delete();
                     _logger.LogInformation("Deleted adsVideo file=" + file.FullName);
@@ -144,9 +144,9 @@ namespace RalneLin.Agent.Core.Infrastructure
 
             // Nothing is left to compare when both kinds were wiped.
             if (toDeleteAllImageFiles & toDeleteAllVideoFiles) return;
-            if (!toDeleteAllImageFiles && adsImageFileNames.Count > 0 && ImageTextFiles.Count() > 0)
+            if (!toDeleteAllImageFiles && adsImageFileNames.Count > 0 && imageFiles.Count() > 0)
             {
-                foreach (FileInfo file in ImageTextFiles)
+                foreach (FileInfo file in imageFiles)
                 {
                     // Matching is by exact, case-sensitive file name against each list.
                     if (!adsImageFileNames.Contains(file.Name))
@@ -156,9 +156,9 @@ namespace RalneLin.Agent.Core.Infrastructure
                     }
                 }
             }
-            if (!toDeleteAllVideoFiles && adsVideoFileNames.Count > 0 && videoTextFiles.Count() > 0)
+            if (!toDeleteAllVideoFiles && adsVideoFileNames.Count > 0 && videoFiles.Count() > 0)
             {
-                foreach (FileInfo file in videoTextFiles)
+                foreach (FileInfo file in videoFiles)
                 {
                     if (!adsVideoFileNames.Contains(file.Name))
                     {

@@ -101,7 +101,7 @@ namespace RalneLin.Agent.Core.Infrastructure
             _dispatcher.Dispatch(new DisplayInfoChanged(info));
         }
 
-        public bool IsGenericThirdPartyFileExits() => File.Exists(GenericThirdPartyFile);
+        public bool IsGenericThirdPartyFileExists() => File.Exists(GenericThirdPartyFile);
 
         /// <summary>
         /// Adds the file log (one file a day in logsDir, named after the process) to the

@@ -32,7 +32,7 @@ namespace RalneLin.Agent.Core.Services
         private readonly DisplayInfo display;
         private readonly ReservedItemsRepository reservedItemsRepository;
         private readonly ILogger<AdvertisementService> logger;
-        private readonly CustomPlaceholderManager customPlaceholderService;
+        private readonly CustomPlaceholderManager customPlaceholderManager;
         public readonly IMessageDispatcher messageDispatcher;
         private readonly ApplicationDirectories applicationDirectories;
 
@@ -40,13 +40,13 @@ namespace RalneLin.Agent.Core.Services
         public AdvertisementService(ApplicationSettings settings,
             ReservedItemsRepository reservedItemsRepository,
             ILogger<AdvertisementService> logger,
-            CustomPlaceholderManager customPlaceholderService,
+            CustomPlaceholderManager customPlaceholderManager,
             IMessageDispatcher messageDispatcher, ApplicationDirectories applicationDirectories)
         {
             this.settings = settings;
             this.reservedItemsRepository = reservedItemsRepository;
             this.logger = logger;
-            this.customPlaceholderService = customPlaceholderService;
+            this.customPlaceholderManager = customPlaceholderManager;
             this.messageDispatcher = messageDispatcher;
             this.display = settings.CurrentDisplay;
             this.applicationDirectories = applicationDirectories;
@@ -103,7 +103,7 @@ namespace RalneLin.Agent.Core.Services
         /// </summary>
         public async Task<Option<ItemV2>> GetCustomPlaceholder(short duration)
         {
-            var customPlaceholder = await customPlaceholderService.GetValidPlaceholderForDuration(duration);
+            var customPlaceholder = await customPlaceholderManager.GetValidPlaceholderForDuration(duration);
             return customPlaceholder.Select(p =>
                 new ItemV2
                 {

@@ -21,7 +21,7 @@ namespace RalneLin.Agent.Core.Services
         /// <summary>
         /// These figures are nullable. A null is written as a JSON null and the key is kept.
         /// </summary>
-        public abstract long? TotaPhysicallMemory { get; }
+        public abstract long? TotalPhysicalMemory { get; }
 
         public abstract long? FreePhysicalMemory { get; }
 
@@ -60,7 +60,7 @@ namespace RalneLin.Agent.Core.Services
                 },
                 ["memory"] = new JObject
                 {
-                    ["total"] = TotaPhysicallMemory,
+                    ["total"] = TotalPhysicalMemory,
                     ["free"] = FreePhysicalMemory,
                     ["virtual"] = new JObject
                     {

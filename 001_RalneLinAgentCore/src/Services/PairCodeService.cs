@@ -147,11 +147,11 @@ namespace RalneLin.Agent.Core.Services
 		{
 			try
 			{
-				var hasPairCode = await GetNewPairCodeAsync();
+				var pairCode = await GetNewPairCodeAsync();
 
 				// Null means the pin request failed; pairing is skipped and the timer still
 				// restarts, so the next tick asks for a pin again.
-				if (hasPairCode != null)
+				if (pairCode != null)
 				{
 					var isDone = await this.PairDeviceAsync();
 

@@ -30,7 +30,7 @@ namespace RalneLin.Agent.Core.Tasks
 
         public CheckAdvertisementFileTask(ILogger<CheckAdvertisementFileTask> logger,
             IRalneLinApiOld api,
-            ApplicationSettings _settings,
+            ApplicationSettings settings,
             PrintLogsRepository printRepository,
             LogSenderService logSenderService,
             ApplicationDirectories appDirectories,
@@ -39,7 +39,7 @@ namespace RalneLin.Agent.Core.Tasks
             : base(logger, "CheckAdvertisementFileTask")
         {
             _api = api;
-            this._settings = _settings;
+            _settings = settings;
             this.printRepository = printRepository;
             this.logSenderService = logSenderService;
             this.appDirectories = appDirectories;
@@ -73,8 +73,8 @@ namespace RalneLin.Agent.Core.Tasks
                     {
                         return await _api.FindAdvertisementsByDisplay(_settings.TokenApp);
                     });
-                var fileNamesOffilesFromFullScreenAd = new List<string>();
-                var fileNamesOffileFromInlineAd = new List<string>();
+                var adsImageFileNames = new List<string>();
+                var adsVideoFileNames = new List<string>();
                 // With no ads or no creatives, both lists stay empty and are still passed to
                 // DeleteFilesIfNeeds.
                 if (advertisements.Count > 0)
@@ -86,22 +86,22 @@ namespace RalneLin.Agent.Core.Tasks
                         {
                             // Image creatives go into the first list and Video creatives into the
                             // second, as DeleteFilesIfNeeds takes them; other types are ignored.
-                            var creatives = ad.Creatives.Where(c => c.Type == FileType.Image);
-                            var file1List = creatives.Select(c => GetFileNameBy(c.Url)).ToList();
-                            if (file1List.Count > 0)
+                            var imageCreatives = ad.Creatives.Where(c => c.Type == FileType.Image);
+                            var imageFileNames = imageCreatives.Select(c => GetFileNameBy(c.Url)).ToList();
+                            if (imageFileNames.Count > 0)
                             {
-                                fileNamesOffilesFromFullScreenAd.AddRange(file1List);
+                                adsImageFileNames.AddRange(imageFileNames);
                             }
-                            var creatives2 = ad.Creatives.Where(c => c.Type == FileType.Video);
-                            var file2List = creatives2.Select(c => GetFileNameBy(c.Url)).ToList();
-                            if (file2List.Count > 0)
+                            var videoCreatives = ad.Creatives.Where(c => c.Type == FileType.Video);
+                            var videoFileNames = videoCreatives.Select(c => GetFileNameBy(c.Url)).ToList();
+                            if (videoFileNames.Count > 0)
                             {
-                                fileNamesOffileFromInlineAd.AddRange(file2List);
+                                adsVideoFileNames.AddRange(videoFileNames);
                             }
                         }
                     }
                 }
-                _adFileManager.DeleteFilesIfNeeds(fileNamesOffilesFromFullScreenAd, fileNamesOffileFromInlineAd);
+                _adFileManager.DeleteFilesIfNeeds(adsImageFileNames, adsVideoFileNames);
             }
             catch (Exception e)
             {

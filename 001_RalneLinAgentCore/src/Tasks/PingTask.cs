@@ -29,7 +29,7 @@ namespace RalneLin.Agent.Core.Tasks
         private AsyncRetryPolicy retryPolicy;
 
         public PingTask(ILogger<PingTask> logger, IRalneLinApiOld api,
-            ApplicationSettings _settings,
+            ApplicationSettings settings,
             IEnumerable<IDeviceInfoProvider> deviceInfoProviders,
             PrintLogsRepository printRepository,
             LogSenderService logSenderService,
@@ -38,7 +38,7 @@ namespace RalneLin.Agent.Core.Tasks
             : base(logger, "PingTask")
         {
             _api = api;
-            this._settings = _settings;
+            _settings = settings;
             // Copied to an array so a provider's type can be looked up by index when its task
             // fails.
             this.deviceInfoProviders = deviceInfoProviders.ToArray();

@@ -78,7 +78,7 @@ namespace RalneLin.AndroidAgent
                 var log = IoC.Services.GetRequiredService<ILogger<MainActivity>>();
                 log.LogInformation("MainActivity OnCreate");
                 // When third-party pairing exists, storage permission is not requested at all.
-                if (applicationSettings.IsGenericThirdPartyFileExits())
+                if (applicationSettings.IsGenericThirdPartyFileExists())
                 {
                     Toast.MakeText(Application.Context, "Usando pareamento integrado com o CMS", ToastLength.Long).Show();
                     Init();
@@ -107,7 +107,7 @@ namespace RalneLin.AndroidAgent
             {
                 GoToConfigureFragment();
             }
-            else if (applicationSettings.IsGenericThirdPartyFileExits())
+            else if (applicationSettings.IsGenericThirdPartyFileExists())
             {
                 var intent = new Intent(Intent.ActionMain);
                 intent.AddCategory(Intent.CategoryHome);

@@ -39,7 +39,7 @@ public class AndroidBasicDeviceInfoProvider : BasicDeviceInfoProvider
 
     public override string AgentVersion => typeof(AndroidBasicDeviceInfoProvider).Assembly.GetName().Version!.ToString();
 
-    public override long? TotaPhysicallMemory => totalPhysicalMemory;
+    public override long? TotalPhysicalMemory => totalPhysicalMemory;
 
     public override long? FreePhysicalMemory => freePhysicalMemory;
 
