@@ -104,8 +104,8 @@ namespace RalneLin.Agent.Core.Infrastructure
 
             //Get all files
 
-            var adsImagePath = Path.Combine(appDir.PublicFiles, "image");
-            var adsVideoPath = Path.Combine(appDir.PublicFiles, "video");
+            var adsImagePath = appDir.Images;
+            var adsVideoPath = appDir.Videos;
             DirectoryInfo imageDirectory = new DirectoryInfo(adsImagePath);
             FileInfo[] imageFiles = { };
             if (Directory.Exists(adsImagePath))
@@ -172,8 +172,7 @@ namespace RalneLin.Agent.Core.Infrastructure
         public string GetAdTypeDirectoryName(AdvertisementAgentViewModel ad)
         {
             // Any nonzero Type counts as video. Only 0 maps to image.
-            var adType = ad.Type != 0 ? "video" : "image";
-            return adType;
+            return ad.Type != 0 ? "video" : "image";
         }
 
         /// <summary>

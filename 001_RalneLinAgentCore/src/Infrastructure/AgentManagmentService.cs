@@ -67,9 +67,9 @@ namespace RalneLin.Agent.Core.Infrastructure
                 DisplayNameRaw = displayInfo.DisplayNameRaw,
                 TokenApp = settings.TokenApp ?? Guid.Empty.ToString()
             };
-            ((AgentDisplayConfiguration)obj).Watermark = displayInfo.Watermark;
-            ((AgentDisplayConfiguration)obj).RequestLogs = displayInfo.RequestLogs;
-            ((AgentDisplayConfiguration)obj).GenerateLogs = displayInfo.GenerateLogs;
+            obj.Watermark = displayInfo.Watermark;
+            obj.RequestLogs = displayInfo.RequestLogs;
+            obj.GenerateLogs = displayInfo.GenerateLogs;
             JsonSerializerSettings serializerSettings = new JsonSerializerSettings();
             // Property names are written in camelCase, e.g. DisplayName becomes "displayName".
             serializerSettings.ContractResolver = new CamelCasePropertyNamesContractResolver();

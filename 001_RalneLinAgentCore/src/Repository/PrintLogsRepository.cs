@@ -9,7 +9,7 @@ using Microsoft.Extensions.Logging;
 
 namespace RalneLin.Agent.Core.Repository
 {
-    public class PrintLogsRepository : JsonRepository<ConcurrentDictionary<Models.Displays.AdvertisementDuration, PrintLog>>
+    public class PrintLogsRepository : JsonRepository<ConcurrentDictionary<AdvertisementDuration, PrintLog>>
     {
         [Android.Runtime.Preserve]
         // ReSharper disable once SuggestBaseTypeForParameter
@@ -23,9 +23,9 @@ namespace RalneLin.Agent.Core.Repository
             return System.IO.Path.Combine(appDir.Data, "printLogs.json");
         }
 
-        protected override ConcurrentDictionary<Models.Displays.AdvertisementDuration, PrintLog> DefaultModel()
+        protected override ConcurrentDictionary<AdvertisementDuration, PrintLog> DefaultModel()
         {
-            return new ConcurrentDictionary<Models.Displays.AdvertisementDuration, PrintLog>();
+            return new ConcurrentDictionary<AdvertisementDuration, PrintLog>();
         }
 
         /// <summary>

@@ -11,10 +11,7 @@ using RalneLin.Agent.Core.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using RalneLin.Agent.Core.Helpers;
-using Microsoft.Extensions.DependencyInjection;
 using RalneLin.Agent.Core.Repository;
-using Microsoft.Extensions.Logging;
-using RalneLin.Agent.Core.Services;
 using ElemarJR.FunctionalCSharp;
 using static ElemarJR.FunctionalCSharp.Option;
 using RalneLin.Agent.Core.Infrastructure;
@@ -171,7 +168,7 @@ namespace RalneLin.Agent.Core.Services
                 Url = display.GetDisplaysUrl(settings)
             };
 
-            var l = GetNextPrint(duration, removeItem: true).Match(print =>
+            return GetNextPrint(duration, removeItem: true).Match(print =>
                 new ItemV1
                 {
                     PrintId = print.Id,
@@ -205,8 +202,6 @@ namespace RalneLin.Agent.Core.Services
                     }
                     return defaultPlaceholderResult;
                 });
-
-            return l;
         }
 
         /// <summary>

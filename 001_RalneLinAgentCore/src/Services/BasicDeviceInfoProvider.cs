@@ -48,33 +48,33 @@ namespace RalneLin.Agent.Core.Services
             // virtual: {total, free}, agent}, diskSpace: {total, free, data, logs} }.
             return new JObject
             {
-                ["os"] = new JObject
+                [DeviceInfoKeys.OS] = new JObject
                 {
-                    ["name"] = OperatingSystem.ToString(),
-                    ["fullName"] = OsFullName,
-                    ["version"] = OsVersion,
+                    [DeviceInfoKeys.Name] = OperatingSystem.ToString(),
+                    [DeviceInfoKeys.FullName] = OsFullName,
+                    [DeviceInfoKeys.Version] = OsVersion,
                 },
-                ["agent"] = new JObject
+                [DeviceInfoKeys.MainAgent] = new JObject
                 {
-                    ["version"] = AgentVersion,
+                    [DeviceInfoKeys.Version] = AgentVersion,
                 },
-                ["memory"] = new JObject
+                [DeviceInfoKeys.Memory] = new JObject
                 {
-                    ["total"] = TotalPhysicalMemory,
-                    ["free"] = FreePhysicalMemory,
-                    ["virtual"] = new JObject
+                    [DeviceInfoKeys.Total] = TotalPhysicalMemory,
+                    [DeviceInfoKeys.Free] = FreePhysicalMemory,
+                    [DeviceInfoKeys.VirtualMemory] = new JObject
                     {
-                        ["total"] = TotalVirtualMemory,
-                        ["free"] = FreeVirtualMemory
+                        [DeviceInfoKeys.Total] = TotalVirtualMemory,
+                        [DeviceInfoKeys.Free] = FreeVirtualMemory
                     },
-                    ["agent"] = MemoryUsedByAgent,
+                    [DeviceInfoKeys.MainAgent] = MemoryUsedByAgent,
                 },
-                ["diskSpace"] = new JObject
+                [DeviceInfoKeys.DiskSpace] = new JObject
                 {
-                    ["total"] = TotalDiskSpace,
-                    ["free"] = FreeDiskSpace,
-                    ["data"] = AgentDataDiskSpace,
-                    ["logs"] = AgentLogsDiskSpace,
+                    [DeviceInfoKeys.Total] = TotalDiskSpace,
+                    [DeviceInfoKeys.Free] = FreeDiskSpace,
+                    [DeviceInfoKeys.AgentData] = AgentDataDiskSpace,
+                    [DeviceInfoKeys.AgentLogs] = AgentLogsDiskSpace,
                 },
             };
         }

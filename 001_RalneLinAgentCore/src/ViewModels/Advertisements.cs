@@ -47,8 +47,7 @@ namespace RalneLin.Agent.Core.ViewModels
             yield return new XElement("Version", Version);
 
             // Result must not be null, or ToXml is called on null when the element is built.
-            var xElement = new XElement("Result", Result.ToXml());
-            yield return xElement;
+            yield return new XElement("Result", Result.ToXml());
         }
     }
 

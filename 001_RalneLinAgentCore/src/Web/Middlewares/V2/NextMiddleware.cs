@@ -17,7 +17,7 @@ namespace RalneLin.Agent.Core.Web.Middlewares.V2
     {
         private readonly ILogger Logger;
 
-        public NextMiddleware(Microsoft.Owin.OwinMiddleware next) : base(next)
+        public NextMiddleware(OwinMiddleware next) : base(next)
         {
             Logger = IoC.Services.GetRequiredService<ILogger<NextMiddleware>>();
         }
@@ -60,7 +60,7 @@ namespace RalneLin.Agent.Core.Web.Middlewares.V2
             return true;
         }
 
-        private static string GetApiVersion(Microsoft.Owin.IOwinContext context)
+        private static string GetApiVersion(IOwinContext context)
         {
             // Falls back to "2.0" when no version was matched, and the same string is echoed in
             // the Version element.
