@@ -14,11 +14,10 @@ namespace RalneLin.AndroidAgent
     [BroadcastReceiver(Enabled = true, Exported = false)]
     public class CheckAgentProcessReceiver: BroadcastReceiver
     {
-        string packageName = "com.ralnelin.agent2";
         private void LaunchAgentApp()
         {
             var context = Application.Context;
-            var intent = context.PackageManager.GetLaunchIntentForPackage(packageName);
+            var intent = context.PackageManager.GetLaunchIntentForPackage(Constants.PackageName);
             context.StartActivity(intent);
         }
 
@@ -30,7 +29,7 @@ namespace RalneLin.AndroidAgent
             {
                 // Matches the full process name only, so a separate process named with a suffix
                 // after the package name does not count as running.
-                if (processInfo.ProcessName.Equals(packageName))
+                if (processInfo.ProcessName.Equals(Constants.PackageName))
                 {
                     return;
                 }
@@ -41,7 +40,7 @@ namespace RalneLin.AndroidAgent
             try
             {
                 // The catch only swallows exceptions that surface here.
-                Java.Lang.JavaSystem.Exit(2);
+                JavaSystem.Exit(2);
             }
             catch (System.Exception)
             {

@@ -42,9 +42,9 @@ namespace RalneLin.AndroidAgent
 
             // The alarm has to be registered before Exit, since nothing in this process runs
             // afterwards.
-            var pendingIntentId = PendingIntent.GetActivity(Instance, 0, intent, PendingIntentFlags.OneShot);
+            var pendingIntent = PendingIntent.GetActivity(Instance, 0, intent, PendingIntentFlags.OneShot);
             var mgr = (AlarmManager)Instance.GetSystemService(Context.AlarmService);
-            mgr.Set(AlarmType.Rtc, Java.Lang.JavaSystem.CurrentTimeMillis() + 10000, pendingIntentId);
+            mgr.Set(AlarmType.Rtc, Java.Lang.JavaSystem.CurrentTimeMillis() + 10000, pendingIntent);
 
             Activity.Finish();
 
@@ -61,7 +61,7 @@ namespace RalneLin.AndroidAgent
             TelemetryClient = new AndroidAsyncTelemetryClient(this);
 
             int pid = Android.OS.Process.MyPid();
-            string processName = Android.App.ActivityManager.FromContext(this).RunningAppProcesses.FirstOrDefault(x => x.Pid == pid).ProcessName;
+            string processName = ActivityManager.FromContext(this).RunningAppProcesses.FirstOrDefault(x => x.Pid == pid).ProcessName;
             Log.Debug("ralnelin-init", $"PackageName = {PackageName}");
             Log.Debug("ralnelin-init", $"processName = {processName}");
             // Process names are the package name, optionally followed by ':' and a suffix, so

@@ -25,12 +25,12 @@ public class ManageFragment : Android.App.Fragment
     readonly IMessageDispatcher messageDispatcher;
     readonly ILogger<ManageFragment> logger;
 
-    RalneLin.Agent.Core.Helpers.DisposableList? onStartWatchers;
+    DisposableList? onStartWatchers;
 
     public ManageFragment()
     {
         // A scope in which travels this fragment.
-        this.serviceScope = IoC.NewScope(RalneLin.Agent.Core.Infrastructure.IoC.Services);
+        this.serviceScope = IoC.NewScope(IoC.Services);
 
         // The provider of the scope
         var serviceProvider = serviceScope.ServiceProvider;
@@ -181,7 +181,7 @@ public class ManageFragment : Android.App.Fragment
             this.Activity!,
             "Are you sure you want to clear the data?",
             "This action will close the agent, and you will need to configure the agent again.",
-            2131296656);
+            Resource.Style.ClearDataDialogTheme);
 
         // Only an explicit yes clears; no or dismissal does nothing.
         if (result == true)
@@ -204,7 +204,7 @@ public class ManageFragment : Android.App.Fragment
         {
             logger.LogError(ex, "Error clearing application data");
 
-            Android.Widget.Toast.MakeText(Activity!.ApplicationContext, "Error clearing application data. \nPlease use android settings to perform this task.", ToastLength.Long)!.Show();
+            Toast.MakeText(Activity!.ApplicationContext, "Error clearing application data. \nPlease use android settings to perform this task.", ToastLength.Long)!.Show();
         }
     }
 

@@ -15,7 +15,7 @@ public static class AlertDialogHelper
         Context activityContext,
         string title,
         string message,
-        int themeResId = 2131296657,
+        int themeResId = Resource.Style.ConfirmDialogTheme,
         string? positiveText = null,
         string? negativeText = null,
         string? neutralText = null)

@@ -9,7 +9,7 @@ public static class ContextExtensions
     {
         // From Android O on, a background start must go through StartForegroundService, and the
         // service then has to call StartForeground soon.
-        if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.O)
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
         {
             context.StartForegroundService(intent);
         }

@@ -9,7 +9,7 @@ namespace RalneLin.AndroidAgent.Infrastructure
     /// <summary>
     /// Keeps all members through linking, since they are only reached from JavaScript by name.
     /// </summary>
-    [Android.Runtime.Preserve(AllMembers = true)]
+    [Preserve(AllMembers = true)]
     public class AndroidBrowserBridge : Java.Lang.Object, IBrowserBridge
     {
         AgentManagmentService baseBridge;
@@ -20,14 +20,14 @@ namespace RalneLin.AndroidAgent.Infrastructure
         }
 
         [Export]
-        [Android.Webkit.JavascriptInterface]
+        [JavascriptInterface]
         public void SetToken(string displayJson, string authorizationToken)
         {
             baseBridge.SetToken(displayJson, authorizationToken);
         }
 
         [Export]
-        [Android.Webkit.JavascriptInterface]
+        [JavascriptInterface]
         public void StartRalneLinService()
         {
             baseBridge.StartRalneLinService();

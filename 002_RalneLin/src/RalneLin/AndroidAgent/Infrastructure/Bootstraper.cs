@@ -18,7 +18,7 @@ public static class Bootstraper
         RegisterServices(processType);
 
         // IoC must be the laste.The bootstrapers which follow our relyed on the IoC services already registered.
-        RalneLin.Agent.Core.Infrastructure.IoC.EnsureInitialized();
+        IoC.EnsureInitialized();
     }
 
     static void RegisterServices(ProcessType processType)
@@ -35,7 +35,7 @@ public static class Bootstraper
         // already-moved folder.
         MoveLogsIfNecessary(dataPath, logsPath);
 
-        RalneLin.Agent.Core.Infrastructure.IoC.Init<AndroidBasicDeviceInfoProvider>(
+        IoC.Init<AndroidBasicDeviceInfoProvider>(
             new ApplicationDirectories(dataPath, logsPath, tempPath),
             typeof(AndroidServiceManager),
             typeof(AndroidLogSenderService),
@@ -80,7 +80,7 @@ public static class Bootstraper
     {
         // From KitKat on, logs go to app-specific external storage; earlier versions keep them
         // under the internal files folder.
-        if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.Kitkat)
+        if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Kitkat)
             return Android.App.Application.Context.ApplicationContext!.GetExternalFilesDir("logs")!.AbsolutePath;
         else
             return Path.Combine(GetDataDir(), "logs");
