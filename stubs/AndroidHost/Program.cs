@@ -1,4 +1,4 @@
-// Stands in for the Android device's part in running the app (002): the system starting the
+// Stands in for the Android device's part in running the app (RalneLin.AndroidAgent): the system starting the
 // app's process (again when an alarm is due for one of its activities after it ended), the
 // launcher icon, the screen, the user's touches and the system's broadcasts, and a WebView's
 // script calling the app's JavaScript interface. Commands come from standard input:
