@@ -23,8 +23,7 @@ namespace RalneLin.Common
             // A local time is converted to UTC first, an unspecified one counts as UTC; integer
             // division drops partial seconds toward zero.
             var utc = date.Kind == DateTimeKind.Local ? date.ToUniversalTime() : date;
-            var unixTimestamp = (utc.Ticks - new DateTime(1970, 1, 1).Ticks) / TimeSpan.TicksPerSecond;
-            return unixTimestamp;
+            return (utc.Ticks - _unixEpoch.UtcTicks) / TimeSpan.TicksPerSecond;
         }
 
         /// <summary>

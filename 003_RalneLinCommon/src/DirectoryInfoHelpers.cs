@@ -29,7 +29,7 @@ namespace RalneLin.Common
         {
             // Recurses into subfolders through GetFileSystemInfoSize; an unreadable entry throws
             // and aborts the whole total.
-            return dir.EnumerateFileSystemInfos().Aggregate(0L, (acc, fsInfo) => acc + DirectoryInfoHelpers.GetFileSystemInfoSize(fsInfo));
+            return dir.EnumerateFileSystemInfos().Aggregate(0L, (acc, fsInfo) => acc + GetFileSystemInfoSize(fsInfo));
         }
 
         /// <summary>

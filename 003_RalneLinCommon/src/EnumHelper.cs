@@ -55,11 +55,9 @@ namespace RalneLin.Common
                 return Enumerable.Empty<DisplayAttribute>();
             }
 
-            string stringValue = value.ToString();
-
             // Combined flag values give a comma-separated name that matches no field, so GetField
             // returns null and no attributes are found.
-            return GetAttributes<DisplayAttribute>(value.GetType().GetField(stringValue));
+            return GetAttributes<DisplayAttribute>(value.GetType().GetField(value.ToString()));
         }
 
         private static IEnumerable<T> GetAttributes<T>(System.Reflection.FieldInfo field) where T : Attribute

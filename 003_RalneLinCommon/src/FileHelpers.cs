@@ -64,10 +64,10 @@ namespace RalneLin.Common
                 using (Image imageIn = Image.FromStream(stream)) {
                     // When the image already fits, FixedSizeImage returns the same copy, which
                     // this using then disposes.
-                    using (Bitmap set = FixedSizeImage(new Bitmap(imageIn), 1920, 1080)) {
+                    using (Bitmap bitmap = FixedSizeImage(new Bitmap(imageIn), 1920, 1080)) {
                         // JPEG is saved at 96 DPI whatever the source resolution.
-                        set.SetResolution(96, 96);
-                        set.Save(ms, ImageFormat.Jpeg);
+                        bitmap.SetResolution(96, 96);
+                        bitmap.Save(ms, ImageFormat.Jpeg);
 
                         ms.Flush();
                         ms.Seek(0, SeekOrigin.Begin);
@@ -91,7 +91,7 @@ namespace RalneLin.Common
             int newWidth = (int)(image.Width * ratio);
             int newHeight = (int)(image.Height * ratio);
             Bitmap newImage = new Bitmap(newWidth, newHeight);
-            using (var gr = System.DrawingCore.Graphics.FromImage(newImage)) {
+            using (var gr = Graphics.FromImage(newImage)) {
                 gr.DrawImage(image, 0, 0, newWidth, newHeight);
             }
             image.Dispose();

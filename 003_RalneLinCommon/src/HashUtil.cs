@@ -14,7 +14,7 @@ namespace RalneLin.Common
             // Yields so the synchronous hashing runs after the caller regains control.
             await Task.Yield(); //force async
             using (var stream = file.OpenRead()) {
-                return HashUtil.GetMD5(stream);
+                return GetMD5(stream);
             }
         }
 
@@ -22,7 +22,7 @@ namespace RalneLin.Common
         {
             await Task.Yield();
 
-            var hash = HashUtil.GetMD5(stream);
+            var hash = GetMD5(stream);
 
             // Rewinds after hashing so the caller can read the stream from the start; it must be
             // seekable.
@@ -42,13 +42,13 @@ namespace RalneLin.Common
             }
 
             if (!file.Exists) {
-                throw new System.InvalidOperationException("The file must exist!");
+                throw new InvalidOperationException("The file must exist!");
             }
 
 
             return Task.Run(() => {
                 using (var stream = file.OpenRead()) {
-                    return HashUtil.GetMD5(stream);
+                    return GetMD5(stream);
                 }
             });
 
@@ -61,7 +61,7 @@ namespace RalneLin.Common
         /// </summary>
         /// <param name="input">Input.</param>
         /// <param name="encoding">Encoding to get bytes from the input</param>
-        public static string GetSHA5(string input, Encoding encoding = null)
+        public static string GetSHA512(string input, Encoding encoding = null)
         {
             var bytes = HashFactory.Crypto.CreateSHA512()
                                    .ComputeString(input, encoding ?? Encoding.UTF8)
@@ -84,7 +84,7 @@ namespace RalneLin.Common
         public static string GetHEXMD5FromBase64MD5(string base64MD5)
         {
             // Turns a Base64 digest into uppercase hex to compare with GetMD5 output.
-            return String.Join("", System.Convert.FromBase64String(base64MD5)
+            return String.Join("", Convert.FromBase64String(base64MD5)
                                 .Select(x => x.ToString("X2")));
         }
 

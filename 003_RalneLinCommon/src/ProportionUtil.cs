@@ -7,7 +7,7 @@ namespace RalneLin.Common
         public static string SizeToAspectRatio(short width, short height)
         {
             // A zero height gives infinity or NaN, which then fails in the fraction conversion.
-            var division = (double)width / (double)height;
+            var division = (double)width / height;
 
             // Near-standard ratios snap to one value so that small pixel differences map to the
             // same label, such as 4:3 or 16:9.

@@ -16,7 +16,7 @@ namespace RalneLin.Common
             // escaped backslash of the innermost level, such as one in a file path, stays.
             while (value.Contains(@"\"""))
             {
-                value = System.Text.RegularExpressions.Regex.Unescape(value);
+                value = Regex.Unescape(value);
 
                 // Strips quotes around embedded JSON objects so that nested strings become
                 // objects.

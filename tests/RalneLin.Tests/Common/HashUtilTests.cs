@@ -43,7 +43,7 @@ namespace RalneLin.Tests.Common
         {
             Assert.Equal("DDAF35A193617ABACC417349AE20413112E6FA4E89A97EA20A9EEEE64B55D39A"
                          + "2192992A274FC1A836BA3C23A3FEEBBD454D4423643CE80E2A9AC94FA54CA49F",
-                         HashUtil.GetSHA5("abc"));
+                         HashUtil.GetSHA512("abc"));
         }
     }
 }
