@@ -33,10 +33,7 @@ namespace RalneLin.Models.Displays
         public const string Manufacturer = "manufacturer";
         public const string Model = "model";
         public const string CpuAbi = "cpuAbi";
-        /// <summary>
-        /// The member is named CpiAbi2, but its key string is "cpuAbi2".
-        /// </summary>
-        public const string CpiAbi2 = "cpuAbi2";
+        public const string CpuAbi2 = "cpuAbi2";
         public const string Device = "device";
         public const string Bootloader = "bootloader";
         public const string Board = "board";

@@ -25,7 +25,7 @@ public class AndroidBuildInfoProvider : IDeviceInfoProvider
                 [DeviceInfoKeys.Manufacturer] = Build.Manufacturer,
                 [DeviceInfoKeys.Model] = Build.Model,
                 [DeviceInfoKeys.CpuAbi] = Build.CpuAbi,
-                [DeviceInfoKeys.CpiAbi2] = Build.CpuAbi2,
+                [DeviceInfoKeys.CpuAbi2] = Build.CpuAbi2,
                 [DeviceInfoKeys.Device] = Build.Device,
                 [DeviceInfoKeys.Bootloader] = Build.Bootloader,
                 [DeviceInfoKeys.Board] = Build.Board,
